@@ -1,0 +1,55 @@
+using System;
+using System.Linq;
+using System.Text;
+using System.Runtime.InteropServices;
+
+namespace A
+{
+    /// <summary>
+    /// Converts paths through the Win32 short-name call so callers get an 8.3 form where the volume
+    /// provides one, and falls back to the input otherwise.
+    /// </summary>
+    public static class DocumentConversion
+    {
+        [DllImport("kernel32.dll", EntryPoint = "GetShortPathName", CharSet = CharSet.Auto)]
+        private static extern int GetShortPathName(string longPath, string shortPath, int bufferLength);
+
+        public static string GetShortPath(string f)
+        {
+            return NormalizeShortPath(f, false);
+        }
+
+        /// <summary>
+        /// When g is true the directory is created first, since the short-name call only resolves
+        /// paths that exist.
+        /// </summary>
+        public static string NormalizeShortPath(string f, bool g)
+        {
+            if(g && !System.IO.Directory.Exists(f))
+            {
+                System.IO.Directory.CreateDirectory(f);
+            }
+
+            // The output buffer is prefilled to the input's length because GetShortPathName writes
+            // into the string passed in; a short name never exceeds the long one.
+            StringBuilder s = new StringBuilder();
+
+            for (int i = 0; i < f.Length; ++i)
+            {
+                s.Append(aw.ax.A());
+            }
+
+            var path = s.ToString();
+            GetShortPathName(f, path, path.Length);
+
+            path = path.Trim();
+            if(path.Length > 0 && path.Substring(path.Length-1,1).Equals(aw.ax.a()))
+                path = path.Substring(0, path.Length - 1);
+
+            // An empty result means the call failed or wrote nothing, so the original path is
+            // returned unchanged.
+            if (path.Length == 0) return f;
+            return path;
+        }
+    }
+}

@@ -1,0 +1,95 @@
+using System;
+using System.Linq;
+using System.Text;
+
+using Kiss.Utils;
+
+
+namespace A
+{
+    public class FileUtil
+    {
+        /// <summary>
+        /// The epoch is built with the input's Kind so the subtraction is not shifted by a
+        /// local/UTC mismatch; 1970-01-01 00:01:40 gives 100.
+        /// </summary>
+        public static long ToUnixSeconds(DateTime f)
+        {
+            var origin = new DateTime(1970, 1, 1, 0, 0, 0, f.Kind);
+            TimeSpan diff = f - origin;
+            // Convert.ToInt64 rounds the fractional seconds rather than truncating them.
+            return Convert.ToInt64(diff.TotalSeconds);
+        }
+
+        /// <summary>
+        /// Returns the hex MD5 of a file, 32 characters for 16 bytes, or the empty-string constant
+        /// when the file does not exist.
+        /// </summary>
+        public static string ComputeFileMd5(String f)
+        {
+            try
+            {
+                if (!System.IO.File.Exists(f))
+                    return aw.ax.I();
+
+                var fs = new System.IO.FileStream(f, System.IO.FileMode.Open);
+                var md5 = new System.Security.Cryptography.MD5CryptoServiceProvider();
+                byte[] array = md5.ComputeHash(fs);
+                fs.Close();
+
+                System.Text.StringBuilder sb = new System.Text.StringBuilder();
+                for (int i = 0; i < array.Length; i++)
+                {
+                    sb.Append(array[i].ToString(aw.ax.i()));
+                }
+                return sb.ToString();
+            }
+            catch (Exception ex)
+            {
+                // Any read failure is rethrown as a plain Exception carrying only the message, so
+                // the original type and stack are dropped.
+                throw new Exception(aw.ax.J() + ex.Message);
+            }
+        }
+
+        /// <summary>
+        /// Deletes every file under the directory recursively but keeps the directories themselves;
+        /// returns false if it is missing or any delete fails.
+        /// </summary>
+        public static bool ClearDirectory(string f)
+        {
+            if (!System.IO.Directory.Exists(f))
+            {
+                return false;
+            }
+
+            System.IO.DirectoryInfo di = new System.IO.DirectoryInfo(f);
+            System.IO.FileInfo[] fi = di.GetFiles();
+            try
+            {
+                foreach (System.IO.FileInfo file in fi)
+                {
+                    System.IO.File.Delete(file.FullName);
+                }
+                if (di.GetDirectories().Length != 0)
+                {
+                    foreach (System.IO.DirectoryInfo dr in di.GetDirectories())
+                    {
+                        // Subdirectories whose names contain either of these two markers are left
+                        // untouched.
+                        if (!dr.ToString().Contains(aw.ax.j()) && !dr.ToString().Contains(aw.ax.K()))
+                            FileUtil.ClearDirectory(di.ToString() + aw.ax.k() + dr.ToString());
+                    }
+                }
+                return true;
+            }
+            catch (Exception )
+            {
+                return false;
+            }
+        }
+
+
+
+    }
+}

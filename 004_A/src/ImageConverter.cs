@@ -1,0 +1,57 @@
+using System;
+using System.IO;
+
+namespace A
+{
+    /// <summary>
+    /// Handles common raster formats by writing one output image and packing it through
+    /// RunAndStore.
+    /// </summary>
+    public class ImageConverter : ConverterBase
+    {
+
+        public override bool CanConvert()
+        {
+            return true;
+        }
+
+        public override bool ConvertFile(ConversionTask task)
+        {
+            if (!base.ValidateSource(task))
+                return false;
+
+            Logger.Info(aw.ax.aR() + task.GetSourcePath());
+
+            using (var f = System.Drawing.Image.FromFile(task.GetSourcePath()))
+            {
+                var dir = EnsureOutputDirectory(task);
+                var descFile = dir + aw.ax.ar();
+
+
+                // Only one extension gets the configured bound with scaling; every other format is
+                // re-saved at its own full size.
+                if (!string.Equals(Path.GetExtension(task.GetSourcePath()), aw.ax.aS(), StringComparison.InvariantCultureIgnoreCase))
+                {
+                    CreateThumbnail(task.GetSourcePath(), descFile, f.Width, f.Height, false);
+                }
+                else
+                {
+                    CreateDefaultThumbnail(task.GetSourcePath(), descFile );
+
+                }
+
+                RunAndStore(task, dir);
+            }
+
+            Logger.Info(aw.ax.@as());
+
+            return true;
+        }
+
+
+        public override int Priority
+        {
+            get { return 1; }
+        }
+    }
+}

@@ -1,0 +1,72 @@
+using System;
+using Kiss;
+
+
+namespace A
+{
+    /// <summary>
+    /// Turns Office documents into a PDF, renders its pages to JPEGs and packs them; PDF sources
+    /// skip the Office step.
+    /// </summary>
+    public class OfficeConverter : ConverterBase
+    {
+
+        public override int Priority
+        {
+            get { return 2; }
+        }
+
+        public override bool CanConvert()
+        {
+            return true;
+        }
+
+        public override bool ConvertFile(ConversionTask task)
+        {
+            if (!base.ValidateSource(task)) return false;
+
+            Logger.Info(aw.ax.aT() + task.GetSourcePath());
+
+            var dir = EnsureRootDirectory(task);
+            var firstImagePath = dir + aw.ax.at();
+            // A leftover PDF from an earlier run is deleted because the copy below does not
+            // overwrite.
+            if (System.IO.File.Exists(firstImagePath))
+                System.IO.File.Delete(firstImagePath);
+
+            if (task.Extension.IndexOf(aw.ax.aU()) >= 0)
+            {
+                System.IO.File.Copy(task.GetSourcePath(), firstImagePath);
+            }
+            else
+            {
+                // A negative result code means the Office conversion failed; the task is marked -1
+                // and no pages are rendered.
+                var result = Common.Office.Convert(task.GetSourcePath(), firstImagePath, 0);
+                if (result.A() < 0)
+                {
+                    Logger.Info(aw.ax.au() + result.a());
+                    base.ReportStatus(task, -1, aw.ax.aV());
+                    return false;
+                }
+            }
+
+            var firstImage = EnsureOutputDirectory(task);
+
+            if (this.RenderPdfPages(firstImagePath, firstImage))
+            {
+                base.RunAndStore(task, firstImage);
+            }
+            else
+            {
+                base.ReportStatus(task, -1, aw.ax.av());
+            }
+
+
+            Logger.Info(aw.ax.aW());
+            // Returns true even when page rendering failed, so callers must read the status log
+            // for the real outcome.
+            return true;
+        }
+    }
+}
