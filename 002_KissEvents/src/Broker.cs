@@ -163,7 +163,7 @@ namespace Kiss.Events
                     props.CorrelationId = correlationId;
                     var messageBytes = Encoding.UTF8.GetBytes(message);
                     channel.BasicPublish("", queueName, props, messageBytes);
-                    object obj = null;
+                    BasicDeliverEventArgs obj = null;
                     // A timeout of zero or less blocks until a reply arrives; otherwise null is
                     // returned when it expires.
                     if (timeout > 0)

@@ -40,9 +40,14 @@ namespace A
             }               
         }
 
+        /// <summary>
+        /// The id names both the document and its folder under the configured output root; the
+        /// flag picks the public target type.
+        /// </summary>
         public static void RecordConversion(String text, decimal number, Boolean isPublic)
         {
-          
+            var id = number.ToString();
+            RouteConversion(new ConversionTask(id, id, text, Config.Instance[aw.ax.aQ()], isPublic ? aw.ax.c() : aw.ax.I()));
         }
     }
 

@@ -77,8 +77,8 @@ namespace A
                     {
                         // Subdirectories whose names contain either of these two markers are left
                         // untouched.
-                        if (!dr.ToString().Contains(aw.ax.j()) && !dr.ToString().Contains(aw.ax.K()))
-                            FileUtil.ClearDirectory(di.ToString() + aw.ax.k() + dr.ToString());
+                        if (!dr.Name.Contains(aw.ax.j()) && !dr.Name.Contains(aw.ax.K()))
+                            FileUtil.ClearDirectory(di.ToString() + aw.ax.k() + dr.Name);
                     }
                 }
                 return true;

@@ -43,9 +43,9 @@ namespace A
                 // A negative result code means the Office conversion failed; the task is marked -1
                 // and no pages are rendered.
                 var result = Common.Office.Convert(task.GetSourcePath(), firstImagePath, 0);
-                if (result.A() < 0)
+                if (result.Code < 0)
                 {
-                    Logger.Info(aw.ax.au() + result.a());
+                    Logger.Info(aw.ax.au() + result.Msg);
                     base.ReportStatus(task, -1, aw.ax.aV());
                     return false;
                 }

@@ -9,7 +9,7 @@ namespace App.Sync
 	class ServiceRegistrar
 	{
 		private static Action Database_start;
-		static void Database_start_()
+		internal static void Database_start_()
 		{
 			ServiceLocator.Instance.AddComponent(Resources.Strings.GetString9(), typeof(ITypeFinder), typeof(AppDomainTypeFinder));
 		}

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using Kiss;
 using System.Threading;
 using Kiss.Events;
-using Kiss.Events.SyncDataBroker;
+using static Kiss.Events.SyncDataBroker;
 using Kiss.Json;
 using Kiss.Plugin;
 using Kiss.Utils;

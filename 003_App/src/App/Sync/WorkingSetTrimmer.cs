@@ -1,5 +1,5 @@
 using System;
-using Kiss.Events.SyncDataBroker;
+using static Kiss.Events.SyncDataBroker;
 using Kiss.Plugin;
 using Kiss.Utils;
 using Kiss;
