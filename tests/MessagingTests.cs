@@ -199,7 +199,7 @@ public class MessagingTests
                 Assert.False(process.HasExited);
                 string log;
                 lock (output) log = output.ToString();
-                Assert.Contains("ERROR [CommandListener]", log);
+                Assert.True(log.Contains("ERROR [CommandListener]"));
                 // The program has no sync handler, so SyncService says so and starts nothing.
                 Assert.True(log.Contains(Resources.Strings.GetString0()));
             }
