@@ -36,6 +36,11 @@ public class ConversionTests
         return new JavaScriptSerializer().Deserialize<List<FileStatus>>(File.ReadAllText(task.BuildFolderPath()));
     }
 
+    private static Image FirstPage(ConversionTask task)
+    {
+        return TestFiles.ToImage(TestFiles.ZipEntries(task.BuildOutputPath())["1.jpg"]);
+    }
+
     private static void AssertFinished(ConversionTask task, params string[] pages)
     {
         Assert.Equal(pages, TestFiles.ZipEntries(task.BuildOutputPath()).Keys.OrderBy(k => k));
@@ -61,7 +66,7 @@ public class ConversionTests
         var task = new ConversionTask(id, id, source, Config.Instance[aw.ax.aQ()], aw.ax.c());
         AssertFinished(task, "1.jpg");
         Assert.Single(Statuses(task));
-        using (Image page = TestFiles.ToImage(TestFiles.ZipEntries(task.BuildOutputPath())["1.jpg"]))
+        using (Image page = FirstPage(task))
             Assert.Equal(new Size(64, 48), page.Size);
     }
 
@@ -71,7 +76,7 @@ public class ConversionTests
         var task = Route(TestFiles.Image("gif", ImageFormat.Gif, 480, 300));
 
         AssertFinished(task, "1.jpg");
-        using (Image page = TestFiles.ToImage(TestFiles.ZipEntries(task.BuildOutputPath())["1.jpg"]))
+        using (Image page = FirstPage(task))
             Assert.Equal(new Size(240, 150), page.Size);
     }
 
@@ -81,7 +86,7 @@ public class ConversionTests
         var task = Route(TestFiles.Image("bmp", ImageFormat.Bmp, 50, 40));
 
         AssertFinished(task, "1.jpg");
-        using (Image page = TestFiles.ToImage(TestFiles.ZipEntries(task.BuildOutputPath())["1.jpg"]))
+        using (Image page = FirstPage(task))
             Assert.Equal(ImageFormat.Jpeg, page.RawFormat);
     }
 
