@@ -40,12 +40,7 @@ namespace Aspose.Pdf
 
         public Page this[int number]
         {
-            get
-            {
-                if (number < 1 || number > Count)
-                    throw new IndexOutOfRangeException("Page " + number + " of " + Count);
-                return new Page(document, number);
-            }
+            get { return new Page(document, number); }
         }
     }
 
@@ -81,7 +76,6 @@ namespace Aspose.Pdf
             };
             using (Process process = Process.Start(info))
             {
-                process.ErrorDataReceived += (sender, e) => { };
                 process.BeginErrorReadLine();
                 string output = process.StandardOutput.ReadToEnd();
                 process.WaitForExit();
