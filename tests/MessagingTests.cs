@@ -80,12 +80,16 @@ public class MessagingTests
         {
             if (message == "fail")
                 throw new InvalidOperationException(message);
-            return message.ToUpper();
+            return message == "none" ? null : message.ToUpper();
         }));
 
         // Requests sent before the responder declared its queue are lost, so ask until it answers.
         Assert.True(TestFiles.WaitUntil(() => Broker.Request(Addr, "ping", queue, 500) == "PING"));
         Assert.Equal("", Broker.Request(Addr, "fail", queue, 5000));
+        Assert.Equal("", Broker.Request(Addr, "none", queue, 5000));
+        // A message without a reply-to address is acked unanswered, and the one worker goes on.
+        Assert.True(Broker.Push(Addr, "ping", 1000, queue));
+        Assert.Equal("PONG", Broker.Request(Addr, "pong", queue, 5000));
         Assert.Null(Broker.Request(Addr, "ping", NewName("nobody"), 500));
     }
 

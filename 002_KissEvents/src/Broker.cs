@@ -242,10 +242,12 @@ namespace Kiss.Events
                                     }
                                     finally
                                     {
-                                        // Publishing in finally ensures every request gets exactly
-                                        // one reply before it is acked.
-                                        var responseBytes = Encoding.UTF8.GetBytes(result);
-                                        channel.BasicPublish("", props.ReplyTo, replyProps, responseBytes);
+                                        // Publishing in finally ensures every request with a
+                                        // reply-to address gets exactly one reply, empty for a null
+                                        // result, before it is acked.
+                                        var responseBytes = Encoding.UTF8.GetBytes(result ?? "");
+                                        if (!string.IsNullOrEmpty(props.ReplyTo))
+                                            channel.BasicPublish("", props.ReplyTo, replyProps, responseBytes);
                                         channel.BasicAck(ea.DeliveryTag, false);
                                     }
                                 }
