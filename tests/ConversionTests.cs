@@ -166,6 +166,9 @@ public class ConversionTests
         using (var md5 = MD5.Create())
             Assert.Equal(BitConverter.ToString(md5.ComputeHash(new byte[] { 104, 101, 108, 108, 111 })).Replace("-", "").ToLower(), FileUtil.ComputeFileMd5(dir + "/a.txt"));
         Assert.Equal("", FileUtil.ComputeFileMd5(dir + "/none.txt"));
+        // A file that another reader holds is read too.
+        using (new FileStream(dir + "/a.txt", FileMode.Open, FileAccess.Read, FileShare.Read))
+            Assert.Equal(32, FileUtil.ComputeFileMd5(dir + "/a.txt").Length);
 
         foreach (string sub in new[] { "pages", "x" + aw.ax.j(), "x" + aw.ax.K() })
         {
@@ -178,6 +181,33 @@ public class ConversionTests
             Directory.GetFiles(dir, "*", SearchOption.AllDirectories).Select(f => f.Substring(dir.Length + 1)).OrderBy(f => f));
         Assert.True(Directory.Exists(dir + "/pages"));
         Assert.False(FileUtil.ClearDirectory(dir + "/none"));
+    }
+
+    /// <summary>
+    /// Reaches the converters' calls of their external tools.
+    /// </summary>
+    private class ToolConverter : A.ImageConverter
+    {
+        public bool Run(string tool, string source)
+        {
+            return tool == "converter.exe" ? RunProcess(source, source) : RunImageTool(source, source, 1);
+        }
+    }
+
+    [Fact]
+    public void ExternalToolSucceedsOnlyWithExitCodeZero()
+    {
+        string tools = Directory.CreateDirectory(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "tools")).FullName;
+        foreach (string tool in new[] { "converter.exe", "thumbnail.exe" })
+        {
+            string path = Path.Combine(tools, tool);
+            File.WriteAllText(path, "#!/bin/sh\nexit 0\n");
+            System.Diagnostics.Process.Start("chmod", "+x " + path).WaitForExit();
+            Assert.True(new ToolConverter().Run(tool, "a"));
+
+            File.WriteAllText(path, "#!/bin/sh\nexit 1\n");
+            Assert.False(new ToolConverter().Run(tool, "a"));
+        }
     }
 
     [Fact]

@@ -178,6 +178,8 @@ public class LibraryTests
         Assert.Equal(dir, DocumentConversion.NormalizeShortPath(dir, true));
         Assert.True(Directory.Exists(dir));
         Assert.Equal(dir + "/x.txt", DocumentConversion.GetShortPath(dir + "/x.txt"));
+        // The short name comes back from the call, which the trailing separator is stripped from.
+        Assert.Equal(dir, DocumentConversion.GetShortPath(dir + "/"));
     }
 
     [Fact]
@@ -197,7 +199,19 @@ public class LibraryTests
     public void ToUnixSecondsCountsRoundedSecondsSince1970()
     {
         Assert.Equal(100, FileUtil.ToUnixSeconds(new DateTime(1970, 1, 1, 0, 1, 40, DateTimeKind.Utc)));
-        Assert.Equal(101, FileUtil.ToUnixSeconds(new DateTime(1970, 1, 1, 0, 1, 40, 600, DateTimeKind.Local)));
+        // A local time counts as the same instant in UTC, here on a clock eight hours ahead.
+        string zone = Environment.GetEnvironmentVariable("TZ");
+        Environment.SetEnvironmentVariable("TZ", "Asia/Shanghai");
+        TimeZoneInfo.ClearCachedData();
+        try
+        {
+            Assert.Equal(101, FileUtil.ToUnixSeconds(new DateTime(1970, 1, 1, 8, 1, 40, 600, DateTimeKind.Local)));
+        }
+        finally
+        {
+            Environment.SetEnvironmentVariable("TZ", zone);
+            TimeZoneInfo.ClearCachedData();
+        }
     }
 
     [Fact]

@@ -12,7 +12,7 @@ namespace A
     public static class DocumentConversion
     {
         [DllImport("kernel32.dll", EntryPoint = "GetShortPathName", CharSet = CharSet.Auto)]
-        private static extern int GetShortPathName(string longPath, string shortPath, int bufferLength);
+        private static extern int GetShortPathName(string longPath, StringBuilder shortPath, int bufferLength);
 
         public static string GetShortPath(string f)
         {
@@ -30,17 +30,17 @@ namespace A
                 System.IO.Directory.CreateDirectory(f);
             }
 
-            // The output buffer is prefilled to the input's length because GetShortPathName writes
-            // into the string passed in; a short name never exceeds the long one.
-            StringBuilder s = new StringBuilder();
+            // The output buffer is prefilled to the input's length, with room for the terminating
+            // null, because GetShortPathName writes into it; a short name never exceeds the long one.
+            StringBuilder s = new StringBuilder(f.Length + 1);
 
             for (int i = 0; i < f.Length; ++i)
             {
                 s.Append(aw.ax.A());
             }
 
+            GetShortPathName(f, s, s.Capacity);
             var path = s.ToString();
-            GetShortPathName(f, path, path.Length);
 
             path = path.Trim();
             if(path.Length > 0 && path.Substring(path.Length-1,1).Equals(aw.ax.a()))

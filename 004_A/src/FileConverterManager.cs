@@ -206,8 +206,8 @@ namespace A
         }
 
         /// <summary>
-        /// Runs an external tool on the path, waits up to 600000 ms (ten minutes), then returns
-        /// true even if it timed out or exited with an error.
+        /// Runs an external tool on the path and waits up to 600000 ms (ten minutes); returns false
+        /// if it timed out or exited with an error.
         /// </summary>
         protected bool RunProcess(string s, string out_dir)
         {
@@ -222,9 +222,15 @@ namespace A
                 {
 
                     p.Start();
-                    // After the timeout the process is not killed; Close only releases this
+                    // After the timeout the process is killed, since Close only releases this
                     // handle.
-                    p.WaitForExit(600000);
+                    if (!p.WaitForExit(600000))
+                    {
+                        p.Kill();
+                        return false;
+                    }
+                    if (p.ExitCode != 0)
+                        return false;
                 }
                 catch (Exception ex)
                 {
@@ -326,9 +332,15 @@ namespace A
                 {
 
                     p.Start();
-                    // The timeout does not stop the tool, so its output may still be incomplete
-                    // when this returns true.
-                    p.WaitForExit(600000);
+                    // A tool that times out is stopped; a timeout or an error exit code returns
+                    // false, since the output may be incomplete.
+                    if (!p.WaitForExit(600000))
+                    {
+                        p.Kill();
+                        return false;
+                    }
+                    if (p.ExitCode != 0)
+                        return false;
                 }
                 catch (Exception ex)
                 {
@@ -369,15 +381,17 @@ namespace A
                 }
                 else if (!hasMaxSize)//无最大限制
                 {
-                    Image newImage = Kiss.Utils.Imaging.ImageUtil.GetThumbnailImageWithCutOut(obj, boundWidth, boundHeight);
-
-                    newImage.Save(newPath, System.Drawing.Imaging.ImageFormat.Jpeg);
+                    using (Image newImage = Kiss.Utils.Imaging.ImageUtil.GetThumbnailImageWithCutOut(obj, boundWidth, boundHeight))
+                    {
+                        newImage.Save(newPath, System.Drawing.Imaging.ImageFormat.Jpeg);
+                    }
                 }
                 else//宽度或长度大于
                 {
-                    Image newImage = Kiss.Utils.Imaging.ImageUtil.GetThumbnailImageEx(obj, boundWidth, boundHeight, true);
-
-                    newImage.Save(newPath, System.Drawing.Imaging.ImageFormat.Jpeg);
+                    using (Image newImage = Kiss.Utils.Imaging.ImageUtil.GetThumbnailImageEx(obj, boundWidth, boundHeight, true))
+                    {
+                        newImage.Save(newPath, System.Drawing.Imaging.ImageFormat.Jpeg);
+                    }
                 }
 
                 // Returns the source image's size, not the thumbnail's; Size.Empty means the

@@ -10,11 +10,13 @@ namespace A
     public class FileUtil
     {
         /// <summary>
-        /// The epoch is built with the input's Kind so the subtraction is not shifted by a
-        /// local/UTC mismatch; 1970-01-01 00:01:40 gives 100.
+        /// A local time is turned to UTC first, so the result is true Unix seconds; UTC
+        /// 1970-01-01 00:01:40 gives 100.
         /// </summary>
         public static long ToUnixSeconds(DateTime f)
         {
+            if (f.Kind == DateTimeKind.Local)
+                f = f.ToUniversalTime();
             var origin = new DateTime(1970, 1, 1, 0, 0, 0, f.Kind);
             TimeSpan diff = f - origin;
             // Convert.ToInt64 rounds the fractional seconds rather than truncating them.
@@ -32,10 +34,14 @@ namespace A
                 if (!System.IO.File.Exists(f))
                     return aw.ax.I();
 
-                var fs = new System.IO.FileStream(f, System.IO.FileMode.Open);
-                var md5 = new System.Security.Cryptography.MD5CryptoServiceProvider();
-                byte[] array = md5.ComputeHash(fs);
-                fs.Close();
+                // Opened for reading only, so a read-only file or one that another reader holds
+                // can be hashed too.
+                byte[] array;
+                using (var fs = new System.IO.FileStream(f, System.IO.FileMode.Open, System.IO.FileAccess.Read))
+                using (var md5 = new System.Security.Cryptography.MD5CryptoServiceProvider())
+                {
+                    array = md5.ComputeHash(fs);
+                }
 
                 System.Text.StringBuilder sb = new System.Text.StringBuilder();
                 for (int i = 0; i < array.Length; i++)
@@ -77,8 +83,9 @@ namespace A
                     {
                         // Subdirectories whose names contain either of these two markers are left
                         // untouched.
-                        if (!dr.Name.Contains(aw.ax.j()) && !dr.Name.Contains(aw.ax.K()))
-                            FileUtil.ClearDirectory(di.ToString() + aw.ax.k() + dr.Name);
+                        if (!dr.Name.Contains(aw.ax.j()) && !dr.Name.Contains(aw.ax.K())
+                            && !FileUtil.ClearDirectory(di.ToString() + aw.ax.k() + dr.Name))
+                            return false;
                     }
                 }
                 return true;
