@@ -37,12 +37,13 @@ public class SiteClient : MarshalByRefObject
 public class LibraryTests
 {
     [Fact]
-    public void ZipPathPacksAFileOrAFolderWithOneFolderLevel()
+    public void ZipPathPacksAFileOrAFolderWithItsFolderTree()
     {
         string dir = TestFiles.TempDir();
         File.WriteAllText(dir + "/a.txt", "a");
-        Directory.CreateDirectory(dir + "/sub");
+        Directory.CreateDirectory(dir + "/sub/deep");
         File.WriteAllText(dir + "/sub/b.txt", "b");
+        File.WriteAllText(dir + "/sub/deep/b.txt", "c");
 
         var file = new MemoryStream();
         Assert.True(ZipHelper.ZipPath(dir + "/a.txt", file));
@@ -54,8 +55,9 @@ public class LibraryTests
         File.WriteAllBytes(dir + "/folder.zip", folder.ToArray());
         Assert.Equal(new[] { "a.txt" }, TestFiles.ZipEntries(dir + "/file.zip").Keys);
         var entries = TestFiles.ZipEntries(dir + "/folder.zip");
-        Assert.Equal(new[] { "a.txt", "sub/b.txt" }, entries.Keys.OrderBy(k => k));
+        Assert.Equal(new[] { "a.txt", "sub/b.txt", "sub/deep/b.txt" }, entries.Keys.OrderBy(k => k));
         Assert.Equal("b", Encoding.ASCII.GetString(entries["sub/b.txt"]));
+        Assert.Equal("c", Encoding.ASCII.GetString(entries["sub/deep/b.txt"]));
     }
 
     [Fact]
@@ -155,6 +157,21 @@ public class LibraryTests
         Assert.Equal(2, lines.Length);
         Assert.True(lines[0].EndsWith(TextTable.Text25() + "first") && lines[1].EndsWith(TextTable.Text25() + "second"));
         Assert.True(DateTime.TryParse(lines[1].Substring(0, lines[1].Length - (TextTable.Text25() + "second").Length), out DateTime _));
+
+        // Without a path nothing is written; a bare file name is written in the working folder.
+        Common.Log.Write(null, "none");
+        Common.Log.Write("none");
+        string working = Environment.CurrentDirectory;
+        Environment.CurrentDirectory = TestFiles.TempDir();
+        try
+        {
+            Common.Log.Write("bare.log", "bare");
+            Assert.Single(File.ReadAllLines("bare.log"));
+        }
+        finally
+        {
+            Environment.CurrentDirectory = working;
+        }
     }
 
     [Fact]

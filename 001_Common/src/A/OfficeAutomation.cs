@@ -24,7 +24,8 @@ namespace A
         /// <summary>
         /// 调用结果
         /// </summary>
-        protected static Log result = new Log();
+        [ThreadStatic]
+        protected static Log result;
         /// <summary>
         /// 方法中的实际参数为缺省值的时候传递这个参数
         /// </summary>
@@ -146,10 +147,9 @@ namespace A
         /// <returns></returns>
         public static Log MakeResult(int code, string msg)
         {
-            // result is one shared static instance. Each call overwrites it, so a Log already
-            // returned to a caller changes when another conversion runs.
-            result.Code = code;
-            result.Msg = msg;
+            // result belongs to the calling thread and is a new instance each time, so neither a
+            // Log already returned nor another conversion's thread sees the change.
+            result = new Log() { Code = code, Msg = msg };
             return result;
         }
 
@@ -211,8 +211,10 @@ namespace A
         /// <param name="args"></param>
         public static object RunWithTimeout(object applicationObject, params object[] args)
         {
-            // Returns null on failure or timeout. Callers then return the shared result.
+            // Returns null on failure or timeout. Callers then return this thread's result, which
+            // the worker's outcome is handed to only when it ends in time.
             object invokeResult = null;
+            Log outcome = null;
             Thread thread = new Thread(delegate()
             {
                 try
@@ -221,21 +223,24 @@ namespace A
                 }
                 catch (Exception ex)
                 {
-                    MakeResult(-1002, (ex.InnerException ?? ex).Message);
+                    outcome = MakeResult(-1002, (ex.InnerException ?? ex).Message);
                     // -1001 replaces -1002 when the message contains the marker text.
                     if ((ex.InnerException ?? ex).Message.Contains(Resources.TextTable.Text39()))
                     {
-                        MakeResult(-1001, (ex.InnerException ?? ex).Message);
+                        outcome = MakeResult(-1001, (ex.InnerException ?? ex).Message);
                     }
                 }
             });
             thread.Start();
-            // The open call gets 30 seconds. A thread blocked inside COM code does not react to
-            // Abort until it returns to managed code.
+            // The open call gets 30 seconds; a timeout fails with -1002. A thread blocked inside
+            // COM code does not react to Abort until it returns to managed code.
             if (!thread.Join(30000))
             {
                 thread.Abort();
+                MakeResult(-1002, new TimeoutException().Message);
+                return null;
             }
+            result = outcome ?? new Log();
             return invokeResult;
         }
 
@@ -246,27 +251,32 @@ namespace A
         /// <param name="args"></param>
         public static void RunShutdownWithTimeout(object applicationObject, object[] args)
         {
+            Log outcome = null;
             Thread thread = new Thread(delegate()
             {
                 try
                 {
                     InvokeComMethod(applicationObject, Resources.TextTable.Text40(), args);
-                    // Processes are killed only after the call returned without throwing. On an
-                    // exception or timeout they are left running.
+                    // Processes are killed after the call returned without throwing, or on a
+                    // timeout. On an exception they are left running.
                     KillOfficeProcesses();
-                    MakeResult(1, Resources.TextTable.Text41());
+                    outcome = MakeResult(1, Resources.TextTable.Text41());
                 }
                 catch (Exception ex)
                 {
-                    MakeResult(-1003, (ex.InnerException ?? ex).Message);
+                    outcome = MakeResult(-1003, (ex.InnerException ?? ex).Message);
                 }
             });
             thread.Start();
-            // Five minutes for this step. result holds 1 on success and -1003 on error.
+            // Five minutes for this step. result holds 1 on success and -1003 on error or timeout.
             if (!thread.Join(300000))
             {
                 thread.Abort();
+                KillOfficeProcesses();
+                MakeResult(-1003, new TimeoutException().Message);
+                return;
             }
+            result = outcome;
         }
 
         /// <summary>
@@ -276,26 +286,31 @@ namespace A
         /// <param name="args"></param>
         public static void RunExportWithTimeout(object applicationObject, params object[] args)
         {
+            Log outcome = null;
             Thread thread = new Thread(delegate()
             {
                 try
                 {
                     // Same pattern as RunShutdownWithTimeout, with code 2 on success and -1004 on
-                    // error.
+                    // error or timeout.
                     InvokeComMethod(applicationObject, Resources.TextTable.Text42(), args);
                     KillOfficeProcesses();
-                    MakeResult(2, Resources.TextTable.Text43());
+                    outcome = MakeResult(2, Resources.TextTable.Text43());
                 }
                 catch (Exception ex)
                 {
-                    MakeResult(-1004, (ex.InnerException ?? ex).Message);
+                    outcome = MakeResult(-1004, (ex.InnerException ?? ex).Message);
                 }
             });
             thread.Start();
             if (!thread.Join(300000))
             {
                 thread.Abort();
+                KillOfficeProcesses();
+                MakeResult(-1004, new TimeoutException().Message);
+                return;
             }
+            result = outcome;
         }
 
         /// <summary>

@@ -16,7 +16,7 @@ namespace A
         /// </summary>
         /// <param name="folder">要压缩的文件夹</param>
         /// <param name="zipStream">压缩输出流</param>
-        /// <param name="parentFolder">上级文件夹名称</param>
+        /// <param name="parentFolder">本文件夹在压缩包中的路径</param>
         /// <param name="keepFolderName">是否保留文件夹名称</param>
         /// <returns>是否成功</returns>
         private static bool ZipFolderEntries(string folder, ZipOutputStream zipStream, string parentFolder, bool keepFolderName)
@@ -43,15 +43,16 @@ namespace A
                     byte[] buffer = new byte[fs.Length];
                     fs.Read(buffer, 0, buffer.Length);
 
-                    // Only one folder level is kept in entry names: a file c.txt in folder b under
-                    // a is stored under "b" and "c.txt", never "a".
+                    // Entry names keep the whole folder path below the zipped folder: a file d.txt in
+                    // folder c under b is stored as "b/c/d.txt", with the zipped folder's own name
+                    // before it when keepFolderName is set.
                     if (!keepFolderName && string.IsNullOrEmpty(parentFolder))
                     {
                         entry = new ZipEntry(Path.GetFileName(file));
                     }
                     else
                     {
-                        entry = new ZipEntry(Path.Combine(Path.GetFileName(folder), Path.GetFileName(file)));
+                        entry = new ZipEntry(Path.Combine(parentFolder, Path.GetFileName(file)));
                     }
 
                     entry.DateTime = DateTime.Now;
@@ -96,7 +97,7 @@ namespace A
             foreach (string subFolder in folders)
             {
                 // A failing subfolder stops the walk at once and leaves later folders out.
-                if (!ZipFolderEntries(subFolder, zipStream, Path.GetFileName(folder), keepFolderName))
+                if (!ZipFolderEntries(subFolder, zipStream, Path.Combine(parentFolder, Path.GetFileName(subFolder)), keepFolderName))
                     return false;
             }
 
@@ -121,7 +122,7 @@ namespace A
             // Level 6 on SharpZipLib's 0-9 scale.
             zipOut.SetLevel(6);
 
-            bool result = ZipFolderEntries(folder, zipOut, Resources.TextTable.Text22(), keepFolderName);
+            bool result = ZipFolderEntries(folder, zipOut, keepFolderName ? Path.GetFileName(folder) : Resources.TextTable.Text22(), keepFolderName);
 
             // Finish writes the central directory. Close also closes output, which the zip stream
             // owns by default; ToArray still works on a closed MemoryStream.

@@ -81,11 +81,15 @@ namespace Common
         {
 
             // Every call replaces the static path, and the one-argument Write reuses the last one.
-            // Before any call here the path is null and writing fails.
+            // Before any call here the path is null and nothing is written; a bare file name is
+            // written in the working folder.
             LOG_PATH = path2;
-            if (!Directory.Exists(Path.GetDirectoryName(LOG_PATH)))
+            if (string.IsNullOrEmpty(LOG_PATH))
+                return;
+            string folder = Path.GetDirectoryName(LOG_PATH);
+            if (!string.IsNullOrEmpty(folder) && !Directory.Exists(folder))
             {
-                Directory.CreateDirectory(Path.GetDirectoryName(LOG_PATH));
+                Directory.CreateDirectory(folder);
             }
             // Opens in append mode, so existing log lines are kept.
             using (StreamWriter sw = new StreamWriter(LOG_PATH, true))

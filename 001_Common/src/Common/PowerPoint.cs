@@ -33,9 +33,9 @@ namespace Common
             if (presentation == null)
                 return result;
 
-            string ext = Path.GetExtension(output).ToLower().Substring(1);
+            string ext = Path.GetExtension(output).ToLower().TrimStart('.');
             // The output extension chooses the format: 11 or 32 for the two recognized extensions,
-            // else filetype. An output without an extension makes Substring(1) throw.
+            // else filetype, also for an output without an extension.
             int fileType = ext == DecodeText(Resources.TextTable.Text48()) ? 11 : ext == DecodeText(Resources.TextTable.Text49()) ? 32 : filetype;
             
             RunExportWithTimeout(presentation, new object[] { output, fileType});
