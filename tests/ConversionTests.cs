@@ -63,7 +63,7 @@ public class ConversionTests
         Kiss.CommandFactory.Process(new JavaScriptSerializer().Deserialize<Hashtable>(message));
         Kiss.CommandFactory.Process(new JavaScriptSerializer().Deserialize<Hashtable>(message));
 
-        var task = new ConversionTask(id, id, source, Config.Instance[aw.ax.aQ()], aw.ax.c());
+        var task = new ConversionTask(id, id, source, Config.Instance[Resources.Texts.RootKey()], Resources.Texts.Public());
         AssertFinished(task, "1.jpg");
         Assert.Single(Statuses(task));
         using (Image page = FirstPage(task))
@@ -116,7 +116,7 @@ public class ConversionTests
 
         string log = TestFiles.Console(() => task = Route(source));
 
-        Assert.Contains(aw.ax.n() + source, log);
+        Assert.Contains(Resources.Texts.NoConverterError() + source, log);
         Assert.Empty(Directory.GetFileSystemEntries(task.BaseDirectory));
     }
 
@@ -170,14 +170,14 @@ public class ConversionTests
         using (new FileStream(dir + "/a.txt", FileMode.Open, FileAccess.Read, FileShare.Read))
             Assert.Equal(32, FileUtil.ComputeFileMd5(dir + "/a.txt").Length);
 
-        foreach (string sub in new[] { "pages", "x" + aw.ax.j(), "x" + aw.ax.K() })
+        foreach (string sub in new[] { "pages", "x" + Resources.Texts.DotSvnFolder(), "x" + Resources.Texts.UnderscoreSvnFolder() })
         {
             Directory.CreateDirectory(dir + "/" + sub);
             File.WriteAllText(dir + "/" + sub + "/b.txt", "b");
         }
 
         Assert.True(FileUtil.ClearDirectory(dir));
-        Assert.Equal(new[] { "x" + aw.ax.j() + "/b.txt", "x" + aw.ax.K() + "/b.txt" },
+        Assert.Equal(new[] { "x" + Resources.Texts.DotSvnFolder() + "/b.txt", "x" + Resources.Texts.UnderscoreSvnFolder() + "/b.txt" },
             Directory.GetFiles(dir, "*", SearchOption.AllDirectories).Select(f => f.Substring(dir.Length + 1)).OrderBy(f => f));
         Assert.True(Directory.Exists(dir + "/pages"));
         Assert.False(FileUtil.ClearDirectory(dir + "/none"));

@@ -13,12 +13,12 @@ namespace A
             if (!base.ValidateSource(task))
                 return false;
 
-            Logger.Info(aw.ax.aR() + task.GetSourcePath());
+            Logger.Info(Resources.Texts.ImageStartLog() + task.GetSourcePath());
 
             using (var f = System.Drawing.Image.FromFile(task.GetSourcePath()))
             {
                 var dir = EnsureOutputDirectory(task);
-                var descFile = dir + aw.ax.ar();
+                var descFile = dir + Resources.Texts.FirstPageFile();
 
                 // The JPEG is written into the output folder, so it is the file that RunAndStore
                 // compresses.

@@ -33,32 +33,32 @@ namespace A
 
         public String BuildTimestampedPath(String name)
         {
-            return BaseDirectory + aw.ax.B() + FolderName + aw.ax.b() + name;
+            return BaseDirectory + Resources.Texts.BackupFolder() + FolderName + Resources.Texts.PathSeparator() + name;
         }
 
         public string BuildBasePath()
         {
-            return BaseDirectory + aw.ax.C() + FolderName;
+            return BaseDirectory + Resources.Texts.FilesFolder() + FolderName;
         }
 
         public string BuildFileName()
         {
             // The folder suffix depends on the source extension, while the output, log and named
             // paths below depend on TargetType instead.
-            return BuildBasePath() + aw.ax.b() + FileNameStem + aw.ax.b()
-                + (Extension.Equals(aw.ax.c()) ? aw.ax.d() : aw.ax.D());
+            return BuildBasePath() + Resources.Texts.PathSeparator() + FileNameStem + Resources.Texts.PathSeparator()
+                + (Extension.Equals(Resources.Texts.Public()) ? Resources.Texts.PublicImagesFolder() : Resources.Texts.ImagesFolder());
         }
 
         public string BuildOutputPath()
         {
-            if (TargetType.Equals(aw.ax.c()))
+            if (TargetType.Equals(Resources.Texts.Public()))
             {
-                return BuildBasePath() + aw.ax.b() + FileNameStem + aw.ax.E() + FileNameStem + aw.ax.e();
+                return BuildBasePath() + Resources.Texts.PathSeparator() + FileNameStem + Resources.Texts.PublicFolder() + FileNameStem + Resources.Texts.ZipExtension();
             }
 
             else
             {
-                return BuildBasePath() + aw.ax.b() + FileNameStem + aw.ax.F() + FileNameStem + aw.ax.e();
+                return BuildBasePath() + Resources.Texts.PathSeparator() + FileNameStem + Resources.Texts.NonPublicFolder() + FileNameStem + Resources.Texts.ZipExtension();
             }
 
         }
@@ -68,36 +68,36 @@ namespace A
         /// </summary>
         public string BuildTempOutputPath()
         {
-            if (TargetType.Equals(aw.ax.c()))
+            if (TargetType.Equals(Resources.Texts.Public()))
             {
-                return aw.ax.C() + FolderName + aw.ax.b() + FileNameStem + aw.ax.E() + FileNameStem + aw.ax.e();
+                return Resources.Texts.FilesFolder() + FolderName + Resources.Texts.PathSeparator() + FileNameStem + Resources.Texts.PublicFolder() + FileNameStem + Resources.Texts.ZipExtension();
             }
 
             else
             {
-                return aw.ax.C() + FolderName + aw.ax.b() + FileNameStem + aw.ax.F() + FileNameStem + aw.ax.e();
+                return Resources.Texts.FilesFolder() + FolderName + Resources.Texts.PathSeparator() + FileNameStem + Resources.Texts.NonPublicFolder() + FileNameStem + Resources.Texts.ZipExtension();
             }
         }
 
         public string BuildFolderPath()
         {
-            return BuildBasePath() + aw.ax.f();
+            return BuildBasePath() + Resources.Texts.StatusLogFile();
         }
 
         public string BuildLogPath()
         {
-            return BuildBasePath() + aw.ax.b() + FileNameStem + aw.ax.b()
-                + (TargetType.Equals(aw.ax.c()) ? aw.ax.g() : aw.ax.G());
+            return BuildBasePath() + Resources.Texts.PathSeparator() + FileNameStem + Resources.Texts.PathSeparator()
+                + (TargetType.Equals(Resources.Texts.Public()) ? Resources.Texts.PublicDoneMarker() : Resources.Texts.DoneMarker());
         }
 
         public string BuildRootPath()
         {
-            return BaseDirectory + aw.ax.H() + FolderName + aw.ax.b();
+            return BaseDirectory + Resources.Texts.TempFolder() + FolderName + Resources.Texts.PathSeparator();
         }
 
         public string BuildSubPath()
         {
-            return BaseDirectory + aw.ax.B() + FolderName;
+            return BaseDirectory + Resources.Texts.BackupFolder() + FolderName;
         }
 
         public string BaseDirectory
@@ -142,7 +142,7 @@ namespace A
         public void SetSourcePath(String v)
         {
             source = v;
-            this.Extension = Path.GetExtension(v).Replace(aw.ax.h(), aw.ax.I());
+            this.Extension = Path.GetExtension(v).Replace(Resources.Texts.ExtensionDot(), Resources.Texts.Empty());
         }
 
         public string TargetType
@@ -157,14 +157,14 @@ namespace A
         /// </summary>
         internal string BuildNamedPath(String j)
         {
-            if (TargetType.Equals(aw.ax.c()))
+            if (TargetType.Equals(Resources.Texts.Public()))
             {
-                return BuildBasePath() + aw.ax.b() + FileNameStem + aw.ax.E() + j;
+                return BuildBasePath() + Resources.Texts.PathSeparator() + FileNameStem + Resources.Texts.PublicFolder() + j;
             }
 
             else
             {
-                return BuildBasePath() + aw.ax.b() + FileNameStem + aw.ax.F() + j;
+                return BuildBasePath() + Resources.Texts.PathSeparator() + FileNameStem + Resources.Texts.NonPublicFolder() + j;
             }
         }
     }

@@ -12,19 +12,19 @@ namespace A
     {
         public bool CanProcss(string message)
         {
-            return string.Equals(aw.ax.L(), message);
+            return string.Equals(Resources.Texts.ConvertCommandName(), message);
         }
 
         public string Execute(Hashtable parameters)
         {
-            var text = Convert.ToString(parameters[aw.ax.l()]);
+            var text = Convert.ToString(parameters[Resources.Texts.PathKey()]);
             // Convert.ToDecimal throws on a non-numeric value, unlike the boolean below which
             // falls back to false.
-            var  broadcastNum = Convert.ToDecimal(parameters[aw.ax.M()]);
+            var  broadcastNum = Convert.ToDecimal(parameters[Resources.Texts.IdKey()]);
             Boolean isPublic = false;
             try
             {
-                isPublic = Convert.ToBoolean(parameters[aw.ax.m()]);
+                isPublic = Convert.ToBoolean(parameters[Resources.Texts.PublicKey()]);
             }
             catch (Exception)
             {

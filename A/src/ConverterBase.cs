@@ -22,7 +22,7 @@ namespace A
             }
             catch (Exception ex)
             {
-                Logger.Error(aw.ax.ao() + ex.Message);
+                Logger.Error(Resources.Texts.CompressError() + ex.Message);
                 return false;
             }
             return true;

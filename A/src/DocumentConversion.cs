@@ -36,14 +36,14 @@ namespace A
 
             for (int i = 0; i < f.Length; ++i)
             {
-                s.Append(aw.ax.A());
+                s.Append(Resources.Texts.ShortPathFill());
             }
 
             GetShortPathName(f, s, s.Capacity);
             var path = s.ToString();
 
             path = path.Trim();
-            if(path.Length > 0 && path.Substring(path.Length-1,1).Equals(aw.ax.a()))
+            if(path.Length > 0 && path.Substring(path.Length-1,1).Equals(Resources.Texts.TrailingSeparator()))
                 path = path.Substring(0, path.Length - 1);
 
             // An empty result means the call failed or wrote nothing, so the original path is

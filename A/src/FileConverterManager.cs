@@ -23,7 +23,7 @@ namespace A
             {
                 // Extension matching is exact and case-sensitive because List.Contains uses
                 // ordinal string equality.
-                if (kvp.Extensions.Contains(task.Extension) || kvp.Extensions.Contains(aw.ax.N()))
+                if (kvp.Extensions.Contains(task.Extension) || kvp.Extensions.Contains(Resources.Texts.AnyExtension()))
                 {
                     converter = kvp.converter;
                     break;
@@ -36,7 +36,7 @@ namespace A
             }
             else
             {
-                LogManager.GetLogger<ConversionRouter>().Error(aw.ax.n() + task.GetSourcePath());
+                LogManager.GetLogger<ConversionRouter>().Error(Resources.Texts.NoConverterError() + task.GetSourcePath());
             }               
         }
 
@@ -47,7 +47,7 @@ namespace A
         public static void RecordConversion(String text, decimal number, Boolean isPublic)
         {
             var id = number.ToString();
-            RouteConversion(new ConversionTask(id, id, text, Config.Instance[aw.ax.aQ()], isPublic ? aw.ax.c() : aw.ax.I()));
+            RouteConversion(new ConversionTask(id, id, text, Config.Instance[Resources.Texts.RootKey()], isPublic ? Resources.Texts.Public() : Resources.Texts.Empty()));
         }
     }
 
@@ -75,11 +75,11 @@ namespace A
         {
             if (!System.IO.File.Exists(task.GetSourcePath()))
             {
-                Logger.Info(aw.ax.aD() + task.GetSourcePath());
-                ReportStatus(task, -1, aw.ax.ad());
+                Logger.Info(Resources.Texts.SourceMissingLog() + task.GetSourcePath());
+                ReportStatus(task, -1, Resources.Texts.SourceMissingStatus());
                 return false;
             }
-            ReportStatus(task, 0, aw.ax.aE());
+            ReportStatus(task, 0, Resources.Texts.StartedStatus());
             return true;
         }
 
@@ -96,7 +96,7 @@ namespace A
             }
             else
             {
-                ReportStatus(task, -1, aw.ax.aF());
+                ReportStatus(task, -1, Resources.Texts.CompressFailedStatus());
             }
         }
 
@@ -118,11 +118,11 @@ namespace A
         {
             if (BackupSource(task))
             {
-                ReportStatus(task, 1, aw.ax.af());
+                ReportStatus(task, 1, Resources.Texts.DoneStatus());
             }
             else
             {
-                ReportStatus(task, -1, aw.ax.aG());
+                ReportStatus(task, -1, Resources.Texts.BackupFailedStatus());
             }
         }
 
@@ -141,23 +141,23 @@ namespace A
             try
             {
                 string md5 = FileUtil.ComputeFileMd5(task.BuildOutputPath());
-                string zipFileName = task.BuildTimestampedPath(md5 + aw.ax.e());
+                string zipFileName = task.BuildTimestampedPath(md5 + Resources.Texts.ZipExtension());
                 // An existing archive with the same hash means identical content was already
                 // stored, so the copies are skipped and success is reported.
                 if (System.IO.File.Exists(zipFileName))
                     return true;
 
-                if (!System.IO.Directory.Exists(task.BuildTimestampedPath(aw.ax.I())))
-                    System.IO.Directory.CreateDirectory(task.BuildTimestampedPath(aw.ax.I()));
+                if (!System.IO.Directory.Exists(task.BuildTimestampedPath(Resources.Texts.Empty())))
+                    System.IO.Directory.CreateDirectory(task.BuildTimestampedPath(Resources.Texts.Empty()));
 
-                Logger.Info(aw.ax.ag() + task.BuildOutputPath());
+                Logger.Info(Resources.Texts.BackupStartLog() + task.BuildOutputPath());
 
                 // File.Copy without overwrite throws if the named copy already exists, which is
                 // caught below and reported as a failed backup.
                 System.IO.File.Copy(task.BuildOutputPath(), zipFileName);
-                System.IO.File.Copy(task.BuildOutputPath(), task.BuildNamedPath(md5 + aw.ax.e()));
+                System.IO.File.Copy(task.BuildOutputPath(), task.BuildNamedPath(md5 + Resources.Texts.ZipExtension()));
 
-                var tempfile = task.BuildTimestampedPath(md5 + aw.ax.aH());
+                var tempfile = task.BuildTimestampedPath(md5 + Resources.Texts.TextExtension());
                 using (StreamWriter writer
                         = new StreamWriter(tempfile, false, Encoding.ASCII))
                 {
@@ -167,7 +167,7 @@ namespace A
             }
             catch (System.Exception ex)
             {
-                Logger.Error(aw.ax.ah() + ex.ToString());
+                Logger.Error(Resources.Texts.BackupError() + ex.ToString());
                 return false;
             }
 
@@ -201,7 +201,7 @@ namespace A
         /// </summary>
         protected void ReportStatus(ConversionTask task, int f, String g)
         {
-            Logger.Info(aw.ax.aI() + f + aw.ax.ai() + task.GetSourcePath());
+            Logger.Info(Resources.Texts.StatusLabel() + f + Resources.Texts.FileLabel() + task.GetSourcePath());
             FileStatusLog.UpdateStatusLog(Question.Services.Converters.FileStatus.A(task, f, g), task.BuildFolderPath());
         }
 
@@ -213,8 +213,8 @@ namespace A
         {
             using (var p = new System.Diagnostics.Process())
             {
-                p.StartInfo.FileName = Kiss.Utils.ServerUtil.PhysicalPath(aw.ax.aJ()); ;
-                p.StartInfo.Arguments = String.Format(aw.ax.aj(), s, out_dir);
+                p.StartInfo.FileName = Kiss.Utils.ServerUtil.PhysicalPath(Resources.Texts.ConverterTool()); ;
+                p.StartInfo.Arguments = String.Format(Resources.Texts.ConverterToolArguments(), s, out_dir);
                 p.StartInfo.CreateNoWindow = false;                         //是否创建窗口      
                 p.StartInfo.UseShellExecute = false;                        //禁用Shell的使用 
 
@@ -263,7 +263,7 @@ namespace A
                 //Iterate through the pages
                 for (int i = 1; i <= doc.Pages.Count; i++)
                 {
-                    using (var f = new FileStream(dir + aw.ax.aK() + i + aw.ax.ak(), FileMode.Create))
+                    using (var f = new FileStream(dir + Resources.Texts.PageSeparator() + i + Resources.Texts.JpegExtension(), FileMode.Create))
                     {
                         new Aspose.Pdf.Devices.JpegDevice(new Aspose.Pdf.Devices.Resolution(144), 80)
                              .Process(doc.Pages[i], f);
@@ -317,14 +317,14 @@ namespace A
         {
             using (var p = new System.Diagnostics.Process())
             {
-                p.StartInfo.FileName = Kiss.Utils.ServerUtil.PhysicalPath(aw.ax.aL()); ;
-                p.StartInfo.Arguments = String.Format(aw.ax.al(),
+                p.StartInfo.FileName = Kiss.Utils.ServerUtil.PhysicalPath(Resources.Texts.ThumbnailTool()); ;
+                p.StartInfo.Arguments = String.Format(Resources.Texts.ThumbnailToolArguments(),
                     s, out_dir,
-                    Kiss.Utils.StringUtilExtended.ToInt(Question.Services.Configs.Config.Instance[aw.ax.aM()], 240),
-                    Kiss.Utils.StringUtilExtended.ToInt(Question.Services.Configs.Config.Instance[aw.ax.am()], 180),
+                    Kiss.Utils.StringUtilExtended.ToInt(Question.Services.Configs.Config.Instance[Resources.Texts.ThumbnailWidthKey()], 240),
+                    Kiss.Utils.StringUtilExtended.ToInt(Question.Services.Configs.Config.Instance[Resources.Texts.ThumbnailHeightKey()], 180),
                     count);
 
-                p.StartInfo.UserName = aw.ax.aN();
+                p.StartInfo.UserName = Resources.Texts.ToolUserName();
                 p.StartInfo.CreateNoWindow = false;                         //是否创建窗口      
                 p.StartInfo.UseShellExecute = false;                        //禁用Shell的使用 
 
@@ -360,7 +360,7 @@ namespace A
         protected Size CreateDefaultThumbnail(string firstImagePath, string dir)
         {
 
-            return CreateThumbnail(firstImagePath, dir, Kiss.Utils.StringUtilExtended.ToInt(Question.Services.Configs.Config.Instance[aw.ax.aM()], 240), Kiss.Utils.StringUtilExtended.ToInt(Question.Services.Configs.Config.Instance[aw.ax.am()], 180), true);
+            return CreateThumbnail(firstImagePath, dir, Kiss.Utils.StringUtilExtended.ToInt(Question.Services.Configs.Config.Instance[Resources.Texts.ThumbnailWidthKey()], 240), Kiss.Utils.StringUtilExtended.ToInt(Question.Services.Configs.Config.Instance[Resources.Texts.ThumbnailHeightKey()], 180), true);
         }
 
         /// <summary>
@@ -424,7 +424,7 @@ namespace A
                     }
                 }
 
-                string cachePathZJZip = Path.Combine(Path.GetDirectoryName(dir), aw.ax.an());
+                string cachePathZJZip = Path.Combine(Path.GetDirectoryName(dir), Resources.Texts.CacheZipFile());
                 if (File.Exists(cachePathZJZip))
                 {
                     File.Delete(cachePathZJZip);
@@ -438,11 +438,11 @@ namespace A
                     }
                 }
 
-                Common.Log.Write(aw.ax.aO());
+                Common.Log.Write(Resources.Texts.CompressDoneLog());
             }
             catch (Exception exp)
             {
-                Common.Log.Write(aw.ax.ao() + exp.Message);
+                Common.Log.Write(Resources.Texts.CompressError() + exp.Message);
                 return false;
             }
             return true;
@@ -536,9 +536,9 @@ namespace A
         /// </summary>
         protected void MoveDirectoryContents(String dir, DirectoryInfo srcFolder)
         {
-            if (!dir.EndsWith(aw.ax.k()))
+            if (!dir.EndsWith(Resources.Texts.DirectorySeparator()))
             {
-                dir = dir + aw.ax.k();
+                dir = dir + Resources.Texts.DirectorySeparator();
             }
 
             var descFile = srcFolder.GetFiles();
@@ -551,7 +551,7 @@ namespace A
             for (var i = 0; i < folders.Length; i++)
             {
                 var dirinfo = folders[i];
-                var cacheDir = dir + dirinfo.Name + aw.ax.k();
+                var cacheDir = dir + dirinfo.Name + Resources.Texts.DirectorySeparator();
                 if (!Directory.Exists(cacheDir))
                 {
                     Directory.CreateDirectory(cacheDir);

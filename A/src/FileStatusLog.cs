@@ -21,14 +21,14 @@ namespace A
         {
             if (status == null)
             {
-                Kiss.LogManager.GetLogger<FileStatusLog>().Error(aw.ax.ap());
+                Kiss.LogManager.GetLogger<FileStatusLog>().Error(Resources.Texts.NullStatusError());
                 return;
             }
 
             var list = new List<Question.Services.Converters.FileStatus>();
             var jsonser = new JavaScriptSerializer();
 
-            String jsonStr = aw.ax.I();
+            String jsonStr = Resources.Texts.Empty();
             if (File.Exists(jsonPath))
             {
                 var sr = new StreamReader(jsonPath, System.Text.Encoding.UTF8);

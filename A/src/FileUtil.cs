@@ -32,7 +32,7 @@ namespace A
             try
             {
                 if (!System.IO.File.Exists(f))
-                    return aw.ax.I();
+                    return Resources.Texts.Empty();
 
                 // Opened for reading only, so a read-only file or one that another reader holds
                 // can be hashed too.
@@ -46,7 +46,7 @@ namespace A
                 System.Text.StringBuilder sb = new System.Text.StringBuilder();
                 for (int i = 0; i < array.Length; i++)
                 {
-                    sb.Append(array[i].ToString(aw.ax.i()));
+                    sb.Append(array[i].ToString(Resources.Texts.HexFormat()));
                 }
                 return sb.ToString();
             }
@@ -54,7 +54,7 @@ namespace A
             {
                 // Any read failure is rethrown as a plain Exception carrying only the message, so
                 // the original type and stack are dropped.
-                throw new Exception(aw.ax.J() + ex.Message);
+                throw new Exception(Resources.Texts.Md5Error() + ex.Message);
             }
         }
 
@@ -83,8 +83,8 @@ namespace A
                     {
                         // Subdirectories whose names contain either of these two markers are left
                         // untouched.
-                        if (!dr.Name.Contains(aw.ax.j()) && !dr.Name.Contains(aw.ax.K())
-                            && !FileUtil.ClearDirectory(di.ToString() + aw.ax.k() + dr.Name))
+                        if (!dr.Name.Contains(Resources.Texts.DotSvnFolder()) && !dr.Name.Contains(Resources.Texts.UnderscoreSvnFolder())
+                            && !FileUtil.ClearDirectory(di.ToString() + Resources.Texts.DirectorySeparator() + dr.Name))
                             return false;
                     }
                 }

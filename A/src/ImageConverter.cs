@@ -20,17 +20,17 @@ namespace A
             if (!base.ValidateSource(task))
                 return false;
 
-            Logger.Info(aw.ax.aR() + task.GetSourcePath());
+            Logger.Info(Resources.Texts.ImageStartLog() + task.GetSourcePath());
 
             using (var f = System.Drawing.Image.FromFile(task.GetSourcePath()))
             {
                 var dir = EnsureOutputDirectory(task);
-                var descFile = dir + aw.ax.ar();
+                var descFile = dir + Resources.Texts.FirstPageFile();
 
 
                 // Only one extension gets the configured bound with scaling; every other format is
                 // re-saved at its own full size.
-                if (!string.Equals(Path.GetExtension(task.GetSourcePath()), aw.ax.aS(), StringComparison.InvariantCultureIgnoreCase))
+                if (!string.Equals(Path.GetExtension(task.GetSourcePath()), Resources.Texts.GifExtension(), StringComparison.InvariantCultureIgnoreCase))
                 {
                     CreateThumbnail(task.GetSourcePath(), descFile, f.Width, f.Height, false);
                 }
@@ -43,7 +43,7 @@ namespace A
                 RunAndStore(task, dir);
             }
 
-            Logger.Info(aw.ax.@as());
+            Logger.Info(Resources.Texts.ImageDoneLog());
 
             return true;
         }

@@ -25,16 +25,16 @@ namespace A
         {
             if (!base.ValidateSource(task)) return false;
 
-            Logger.Info(aw.ax.aT() + task.GetSourcePath());
+            Logger.Info(Resources.Texts.DocumentStartLog() + task.GetSourcePath());
 
             var dir = EnsureRootDirectory(task);
-            var firstImagePath = dir + aw.ax.at();
+            var firstImagePath = dir + Resources.Texts.SourcePdfFile();
             // A leftover PDF from an earlier run is deleted because the copy below does not
             // overwrite.
             if (System.IO.File.Exists(firstImagePath))
                 System.IO.File.Delete(firstImagePath);
 
-            if (task.Extension.IndexOf(aw.ax.aU()) >= 0)
+            if (task.Extension.IndexOf(Resources.Texts.PdfExtension()) >= 0)
             {
                 System.IO.File.Copy(task.GetSourcePath(), firstImagePath);
             }
@@ -45,8 +45,8 @@ namespace A
                 var result = Common.Office.Convert(task.GetSourcePath(), firstImagePath, 0);
                 if (result.Code < 0)
                 {
-                    Logger.Info(aw.ax.au() + result.Msg);
-                    base.ReportStatus(task, -1, aw.ax.aV());
+                    Logger.Info(Resources.Texts.OfficeFailedLog() + result.Msg);
+                    base.ReportStatus(task, -1, Resources.Texts.OfficeFailedStatus());
                     return false;
                 }
             }
@@ -59,11 +59,11 @@ namespace A
             }
             else
             {
-                base.ReportStatus(task, -1, aw.ax.av());
+                base.ReportStatus(task, -1, Resources.Texts.PdfPagesFailedStatus());
             }
 
 
-            Logger.Info(aw.ax.aW());
+            Logger.Info(Resources.Texts.DocumentDoneLog());
             // Returns true even when page rendering failed, so callers must read the status log
             // for the real outcome.
             return true;
