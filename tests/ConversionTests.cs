@@ -33,7 +33,7 @@ public class ConversionTests
 
     private static List<FileStatus> Statuses(ConversionTask task)
     {
-        return new JavaScriptSerializer().Deserialize<List<FileStatus>>(File.ReadAllText(task.BuildFolderPath()));
+        return new JavaScriptSerializer().Deserialize<List<FileStatus>>(File.ReadAllText(task.BuildStatusLogPath()));
     }
 
     private static Image FirstPage(ConversionTask task)
@@ -44,11 +44,11 @@ public class ConversionTests
     private static void AssertFinished(ConversionTask task, params string[] pages)
     {
         Assert.Equal(pages, TestFiles.ZipEntries(task.BuildOutputPath()).Keys.OrderBy(k => k));
-        Assert.True(File.Exists(task.BuildLogPath()));
+        Assert.True(File.Exists(task.BuildMarkerPath()));
         string md5 = FileUtil.ComputeFileMd5(task.BuildOutputPath());
-        Assert.True(File.Exists(task.BuildTimestampedPath(md5 + ".zip")));
+        Assert.True(File.Exists(task.BuildBackupPath(md5 + ".zip")));
         Assert.True(File.Exists(task.BuildNamedPath(md5 + ".zip")));
-        Assert.Equal(md5, File.ReadAllText(task.BuildTimestampedPath(md5 + ".txt")));
+        Assert.Equal(md5, File.ReadAllText(task.BuildBackupPath(md5 + ".txt")));
         Assert.Equal(1, Statuses(task).Single(s => s.docid == task.FileNameStem).status);
     }
 
@@ -104,7 +104,7 @@ public class ConversionTests
         var task = Route(Path.Combine(TestFiles.TempDir(), "missing.png"));
 
         Assert.Equal(-1, Statuses(task).Single().status);
-        Assert.False(Directory.Exists(task.BuildFileName()));
+        Assert.False(Directory.Exists(task.BuildImagesPath()));
     }
 
     [Fact]

@@ -20,11 +20,11 @@ namespace A
                 var dir = EnsureOutputDirectory(task);
                 var descFile = dir + Resources.Texts.FirstPageFile();
 
-                // The JPEG is written into the output folder, so it is the file that RunAndStore
+                // The JPEG is written into the output folder, so it is the file that CompressAndStore
                 // compresses.
                 ImageUtil.SaveImage(f, descFile, System.Drawing.Imaging.ImageFormat.Jpeg);
 
-                this.RunAndStore(task, dir);
+                this.CompressAndStore(task, dir);
             }
 
             return true;

@@ -17,13 +17,13 @@ namespace A
         private long lastWriteStamp;
         private string targetType;
 
-        public ConversionTask(string lessonId, string accesserid, string sourcePath, string access,
-            String catalog)
+        public ConversionTask(string fileNameStem, string folderName, string sourcePath,
+            string baseDirectory, String targetType)
         {
-            this.FileNameStem = lessonId;
-            this.FolderName = accesserid;
-            this.BaseDirectory = access;
-            this.TargetType = catalog;
+            this.FileNameStem = fileNameStem;
+            this.FolderName = folderName;
+            this.BaseDirectory = baseDirectory;
+            this.TargetType = targetType;
             var fileInfo = new FileInfo(sourcePath);
             // The stamp is whole seconds since 1970 of the source's last write; a missing file
             // gives FileInfo's placeholder time rather than an exception.
@@ -31,7 +31,7 @@ namespace A
             this.SetSourcePath(sourcePath);
         }
 
-        public String BuildTimestampedPath(String name)
+        public String BuildBackupPath(String name)
         {
             return BaseDirectory + Resources.Texts.BackupFolder() + FolderName + Resources.Texts.PathSeparator() + name;
         }
@@ -41,7 +41,7 @@ namespace A
             return BaseDirectory + Resources.Texts.FilesFolder() + FolderName;
         }
 
-        public string BuildFileName()
+        public string BuildImagesPath()
         {
             // The folder suffix depends on the source extension, while the output, log and named
             // paths below depend on TargetType instead.
@@ -66,7 +66,7 @@ namespace A
         /// <summary>
         /// Same layout as BuildOutputPath but without BaseDirectory, so the result is relative.
         /// </summary>
-        public string BuildTempOutputPath()
+        public string BuildRelativeOutputPath()
         {
             if (TargetType.Equals(Resources.Texts.Public()))
             {
@@ -79,23 +79,23 @@ namespace A
             }
         }
 
-        public string BuildFolderPath()
+        public string BuildStatusLogPath()
         {
             return BuildBasePath() + Resources.Texts.StatusLogFile();
         }
 
-        public string BuildLogPath()
+        public string BuildMarkerPath()
         {
             return BuildBasePath() + Resources.Texts.PathSeparator() + FileNameStem + Resources.Texts.PathSeparator()
                 + (TargetType.Equals(Resources.Texts.Public()) ? Resources.Texts.PublicDoneMarker() : Resources.Texts.DoneMarker());
         }
 
-        public string BuildRootPath()
+        public string BuildTempPath()
         {
             return BaseDirectory + Resources.Texts.TempFolder() + FolderName + Resources.Texts.PathSeparator();
         }
 
-        public string BuildSubPath()
+        public string BuildBackupFolderPath()
         {
             return BaseDirectory + Resources.Texts.BackupFolder() + FolderName;
         }
@@ -139,10 +139,10 @@ namespace A
         /// Setting the source also recomputes Extension, so the two must always be changed together
         /// through this method.
         /// </summary>
-        public void SetSourcePath(String v)
+        public void SetSourcePath(String value)
         {
-            source = v;
-            this.Extension = Path.GetExtension(v).Replace(Resources.Texts.ExtensionDot(), Resources.Texts.Empty());
+            source = value;
+            this.Extension = Path.GetExtension(value).Replace(Resources.Texts.ExtensionDot(), Resources.Texts.Empty());
         }
 
         public string TargetType
@@ -152,19 +152,19 @@ namespace A
         }
 
         /// <summary>
-        /// Builds a sibling of the output archive with a caller-chosen file name; BackupSource uses
+        /// Builds a sibling of the output archive with a caller-chosen file name; BackupOutput uses
         /// it for the hash-named copy.
         /// </summary>
-        internal string BuildNamedPath(String j)
+        internal string BuildNamedPath(String name)
         {
             if (TargetType.Equals(Resources.Texts.Public()))
             {
-                return BuildBasePath() + Resources.Texts.PathSeparator() + FileNameStem + Resources.Texts.PublicFolder() + j;
+                return BuildBasePath() + Resources.Texts.PathSeparator() + FileNameStem + Resources.Texts.PublicFolder() + name;
             }
 
             else
             {
-                return BuildBasePath() + Resources.Texts.PathSeparator() + FileNameStem + Resources.Texts.NonPublicFolder() + j;
+                return BuildBasePath() + Resources.Texts.PathSeparator() + FileNameStem + Resources.Texts.NonPublicFolder() + name;
             }
         }
     }

@@ -17,10 +17,10 @@ namespace A
 
         public string Execute(Hashtable parameters)
         {
-            var text = Convert.ToString(parameters[Resources.Texts.PathKey()]);
+            var path = Convert.ToString(parameters[Resources.Texts.PathKey()]);
             // Convert.ToDecimal throws on a non-numeric value, unlike the boolean below which
             // falls back to false.
-            var  broadcastNum = Convert.ToDecimal(parameters[Resources.Texts.IdKey()]);
+            var id = Convert.ToDecimal(parameters[Resources.Texts.IdKey()]);
             Boolean isPublic = false;
             try
             {
@@ -31,7 +31,7 @@ namespace A
                 isPublic = false;
             }
             
-            ConversionRouter.RecordConversion(text, broadcastNum, isPublic);
+            ConversionRouter.RecordConversion(path, id, isPublic);
             return null;
         }
     }

@@ -14,32 +14,32 @@ namespace A
         [DllImport("kernel32.dll", EntryPoint = "GetShortPathName", CharSet = CharSet.Auto)]
         private static extern int GetShortPathName(string longPath, StringBuilder shortPath, int bufferLength);
 
-        public static string GetShortPath(string f)
+        public static string GetShortPath(string path)
         {
-            return NormalizeShortPath(f, false);
+            return NormalizeShortPath(path, false);
         }
 
         /// <summary>
-        /// When g is true the directory is created first, since the short-name call only resolves
-        /// paths that exist.
+        /// When createDirectory is true the directory is created first, since the short-name call
+        /// only resolves paths that exist.
         /// </summary>
-        public static string NormalizeShortPath(string f, bool g)
+        public static string NormalizeShortPath(string longPath, bool createDirectory)
         {
-            if(g && !System.IO.Directory.Exists(f))
+            if(createDirectory && !System.IO.Directory.Exists(longPath))
             {
-                System.IO.Directory.CreateDirectory(f);
+                System.IO.Directory.CreateDirectory(longPath);
             }
 
             // The output buffer is prefilled to the input's length, with room for the terminating
             // null, because GetShortPathName writes into it; a short name never exceeds the long one.
-            StringBuilder s = new StringBuilder(f.Length + 1);
+            StringBuilder s = new StringBuilder(longPath.Length + 1);
 
-            for (int i = 0; i < f.Length; ++i)
+            for (int i = 0; i < longPath.Length; ++i)
             {
                 s.Append(Resources.Texts.ShortPathFill());
             }
 
-            GetShortPathName(f, s, s.Capacity);
+            GetShortPathName(longPath, s, s.Capacity);
             var path = s.ToString();
 
             path = path.Trim();
@@ -48,7 +48,7 @@ namespace A
 
             // An empty result means the call failed or wrote nothing, so the original path is
             // returned unchanged.
-            if (path.Length == 0) return f;
+            if (path.Length == 0) return longPath;
             return path;
         }
     }

@@ -19,13 +19,13 @@ namespace A
         public static void RouteConversion(ConversionTask task)
         {
             ConverterBase converter = null;
-            foreach (var kvp in Config.Instance.Converters)
+            foreach (var config in Config.Instance.Converters)
             {
                 // Extension matching is exact and case-sensitive because List.Contains uses
                 // ordinal string equality.
-                if (kvp.Extensions.Contains(task.Extension) || kvp.Extensions.Contains(Resources.Texts.AnyExtension()))
+                if (config.Extensions.Contains(task.Extension) || config.Extensions.Contains(Resources.Texts.AnyExtension()))
                 {
-                    converter = kvp.converter;
+                    converter = config.converter;
                     break;
                 }
 
@@ -44,10 +44,10 @@ namespace A
         /// The id names both the document and its folder under the configured output root; the
         /// flag picks the public target type.
         /// </summary>
-        public static void RecordConversion(String text, decimal number, Boolean isPublic)
+        public static void RecordConversion(String path, decimal number, Boolean isPublic)
         {
             var id = number.ToString();
-            RouteConversion(new ConversionTask(id, id, text, Config.Instance[Resources.Texts.RootKey()], isPublic ? Resources.Texts.Public() : Resources.Texts.Empty()));
+            RouteConversion(new ConversionTask(id, id, path, Config.Instance[Resources.Texts.RootKey()], isPublic ? Resources.Texts.Public() : Resources.Texts.Empty()));
         }
     }
 
@@ -87,9 +87,9 @@ namespace A
         /// The marker file and backup are made only after the directory compresses successfully;
         /// otherwise the task is marked failed with -1.
         /// </summary>
-        protected void RunAndStore(ConversionTask task, String f)
+        protected void CompressAndStore(ConversionTask task, String dir)
         {
-            if (CompressDirectory(f, task.BuildOutputPath()))
+            if (CompressDirectory(dir, task.BuildOutputPath()))
             {
                 CreateMarkerFile(task);
                 FinalizeOutput(task);
@@ -102,13 +102,13 @@ namespace A
 
         protected static String EnsureOutputDirectory(ConversionTask task)
         {
-            String g = task.BuildFileName();
-            if (!System.IO.Directory.Exists(g))
+            String dir = task.BuildImagesPath();
+            if (!System.IO.Directory.Exists(dir))
             {
-                System.IO.Directory.CreateDirectory(g);
+                System.IO.Directory.CreateDirectory(dir);
             }
 
-            return g;
+            return dir;
         }
 
         /// <summary>
@@ -116,7 +116,7 @@ namespace A
         /// </summary>
         protected void FinalizeOutput(ConversionTask task)
         {
-            if (BackupSource(task))
+            if (BackupOutput(task))
             {
                 ReportStatus(task, 1, Resources.Texts.DoneStatus());
             }
@@ -136,19 +136,19 @@ namespace A
         /// Copies the output archive to a hash-named file, then to a copy beside the output, and
         /// writes a text file holding the hash.
         /// </summary>
-        protected bool BackupSource(ConversionTask task)
+        protected bool BackupOutput(ConversionTask task)
         {
             try
             {
                 string md5 = FileUtil.ComputeFileMd5(task.BuildOutputPath());
-                string zipFileName = task.BuildTimestampedPath(md5 + Resources.Texts.ZipExtension());
+                string zipFileName = task.BuildBackupPath(md5 + Resources.Texts.ZipExtension());
                 // An existing archive with the same hash means identical content was already
                 // stored, so the copies are skipped and success is reported.
                 if (System.IO.File.Exists(zipFileName))
                     return true;
 
-                if (!System.IO.Directory.Exists(task.BuildTimestampedPath(Resources.Texts.Empty())))
-                    System.IO.Directory.CreateDirectory(task.BuildTimestampedPath(Resources.Texts.Empty()));
+                if (!System.IO.Directory.Exists(task.BuildBackupPath(Resources.Texts.Empty())))
+                    System.IO.Directory.CreateDirectory(task.BuildBackupPath(Resources.Texts.Empty()));
 
                 Logger.Info(Resources.Texts.BackupStartLog() + task.BuildOutputPath());
 
@@ -157,9 +157,9 @@ namespace A
                 System.IO.File.Copy(task.BuildOutputPath(), zipFileName);
                 System.IO.File.Copy(task.BuildOutputPath(), task.BuildNamedPath(md5 + Resources.Texts.ZipExtension()));
 
-                var tempfile = task.BuildTimestampedPath(md5 + Resources.Texts.TextExtension());
+                var hashFile = task.BuildBackupPath(md5 + Resources.Texts.TextExtension());
                 using (StreamWriter writer
-                        = new StreamWriter(tempfile, false, Encoding.ASCII))
+                        = new StreamWriter(hashFile, false, Encoding.ASCII))
                 {
                     writer.Write(md5);
                     writer.Close();
@@ -179,7 +179,7 @@ namespace A
         /// </summary>
         protected void CreateMarkerFile(ConversionTask task)
         {
-            var file = task.BuildLogPath();
+            var file = task.BuildMarkerPath();
             using (System.IO.File.CreateText(file))
             {
             }
@@ -187,7 +187,7 @@ namespace A
 
         protected String EnsureRootDirectory(ConversionTask task)
         {
-            var dir = task.BuildRootPath();
+            var dir = task.BuildTempPath();
             if (!System.IO.Directory.Exists(dir))
             {
                 System.IO.Directory.CreateDirectory(dir);
@@ -199,22 +199,22 @@ namespace A
         /// <summary>
         /// Status codes used here are -1 for failure, 0 for started and 1 for done.
         /// </summary>
-        protected void ReportStatus(ConversionTask task, int f, String g)
+        protected void ReportStatus(ConversionTask task, int code, String message)
         {
-            Logger.Info(Resources.Texts.StatusLabel() + f + Resources.Texts.FileLabel() + task.GetSourcePath());
-            FileStatusLog.UpdateStatusLog(Question.Services.Converters.FileStatus.A(task, f, g), task.BuildFolderPath());
+            Logger.Info(Resources.Texts.StatusLabel() + code + Resources.Texts.FileLabel() + task.GetSourcePath());
+            FileStatusLog.UpdateStatusLog(Question.Services.Converters.FileStatus.Create(task, code, message), task.BuildStatusLogPath());
         }
 
         /// <summary>
         /// Runs an external tool on the path and waits up to 600000 ms (ten minutes); returns false
         /// if it timed out or exited with an error.
         /// </summary>
-        protected bool RunProcess(string s, string out_dir)
+        protected bool RunProcess(string source, string out_dir)
         {
             using (var p = new System.Diagnostics.Process())
             {
                 p.StartInfo.FileName = Kiss.Utils.ServerUtil.PhysicalPath(Resources.Texts.ConverterTool()); ;
-                p.StartInfo.Arguments = String.Format(Resources.Texts.ConverterToolArguments(), s, out_dir);
+                p.StartInfo.Arguments = String.Format(Resources.Texts.ConverterToolArguments(), source, out_dir);
                 p.StartInfo.CreateNoWindow = false;                         //是否创建窗口      
                 p.StartInfo.UseShellExecute = false;                        //禁用Shell的使用 
 
@@ -313,13 +313,13 @@ namespace A
             return b;
         }
 
-        protected bool RunImageTool(string s, string out_dir, int count)
+        protected bool RunImageTool(string source, string out_dir, int count)
         {
             using (var p = new System.Diagnostics.Process())
             {
                 p.StartInfo.FileName = Kiss.Utils.ServerUtil.PhysicalPath(Resources.Texts.ThumbnailTool()); ;
                 p.StartInfo.Arguments = String.Format(Resources.Texts.ThumbnailToolArguments(),
-                    s, out_dir,
+                    source, out_dir,
                     Kiss.Utils.StringUtilExtended.ToInt(Question.Services.Configs.Config.Instance[Resources.Texts.ThumbnailWidthKey()], 240),
                     Kiss.Utils.StringUtilExtended.ToInt(Question.Services.Configs.Config.Instance[Resources.Texts.ThumbnailHeightKey()], 180),
                     count);
@@ -357,10 +357,10 @@ namespace A
             return true;
         }
 
-        protected Size CreateDefaultThumbnail(string firstImagePath, string dir)
+        protected Size CreateDefaultThumbnail(string source, string output)
         {
 
-            return CreateThumbnail(firstImagePath, dir, Kiss.Utils.StringUtilExtended.ToInt(Question.Services.Configs.Config.Instance[Resources.Texts.ThumbnailWidthKey()], 240), Kiss.Utils.StringUtilExtended.ToInt(Question.Services.Configs.Config.Instance[Resources.Texts.ThumbnailHeightKey()], 180), true);
+            return CreateThumbnail(source, output, Kiss.Utils.StringUtilExtended.ToInt(Question.Services.Configs.Config.Instance[Resources.Texts.ThumbnailWidthKey()], 240), Kiss.Utils.StringUtilExtended.ToInt(Question.Services.Configs.Config.Instance[Resources.Texts.ThumbnailHeightKey()], 180), true);
         }
 
         /// <summary>
@@ -424,13 +424,13 @@ namespace A
                     }
                 }
 
-                string cachePathZJZip = Path.Combine(Path.GetDirectoryName(dir), Resources.Texts.CacheZipFile());
-                if (File.Exists(cachePathZJZip))
+                string cacheZipPath = Path.Combine(Path.GetDirectoryName(dir), Resources.Texts.CacheZipFile());
+                if (File.Exists(cacheZipPath))
                 {
-                    File.Delete(cachePathZJZip);
+                    File.Delete(cacheZipPath);
                 }
 
-                using (FileStream fileStream = System.IO.File.Create(cachePathZJZip))
+                using (FileStream fileStream = System.IO.File.Create(cacheZipPath))
                 {
                     using (BinaryWriter bw = new BinaryWriter(fileStream))
                     {

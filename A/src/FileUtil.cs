@@ -13,12 +13,12 @@ namespace A
         /// A local time is turned to UTC first, so the result is true Unix seconds; UTC
         /// 1970-01-01 00:01:40 gives 100.
         /// </summary>
-        public static long ToUnixSeconds(DateTime f)
+        public static long ToUnixSeconds(DateTime time)
         {
-            if (f.Kind == DateTimeKind.Local)
-                f = f.ToUniversalTime();
-            var origin = new DateTime(1970, 1, 1, 0, 0, 0, f.Kind);
-            TimeSpan diff = f - origin;
+            if (time.Kind == DateTimeKind.Local)
+                time = time.ToUniversalTime();
+            var origin = new DateTime(1970, 1, 1, 0, 0, 0, time.Kind);
+            TimeSpan diff = time - origin;
             // Convert.ToInt64 rounds the fractional seconds rather than truncating them.
             return Convert.ToInt64(diff.TotalSeconds);
         }
@@ -27,17 +27,17 @@ namespace A
         /// Returns the hex MD5 of a file, 32 characters for 16 bytes, or the empty-string constant
         /// when the file does not exist.
         /// </summary>
-        public static string ComputeFileMd5(String f)
+        public static string ComputeFileMd5(String file)
         {
             try
             {
-                if (!System.IO.File.Exists(f))
+                if (!System.IO.File.Exists(file))
                     return Resources.Texts.Empty();
 
                 // Opened for reading only, so a read-only file or one that another reader holds
                 // can be hashed too.
                 byte[] array;
-                using (var fs = new System.IO.FileStream(f, System.IO.FileMode.Open, System.IO.FileAccess.Read))
+                using (var fs = new System.IO.FileStream(file, System.IO.FileMode.Open, System.IO.FileAccess.Read))
                 using (var md5 = new System.Security.Cryptography.MD5CryptoServiceProvider())
                 {
                     array = md5.ComputeHash(fs);
@@ -62,14 +62,14 @@ namespace A
         /// Deletes every file under the directory recursively but keeps the directories themselves;
         /// returns false if it is missing or any delete fails.
         /// </summary>
-        public static bool ClearDirectory(string f)
+        public static bool ClearDirectory(string dir)
         {
-            if (!System.IO.Directory.Exists(f))
+            if (!System.IO.Directory.Exists(dir))
             {
                 return false;
             }
 
-            System.IO.DirectoryInfo di = new System.IO.DirectoryInfo(f);
+            System.IO.DirectoryInfo di = new System.IO.DirectoryInfo(dir);
             System.IO.FileInfo[] fi = di.GetFiles();
             try
             {

@@ -5,7 +5,7 @@ namespace A
 {
     /// <summary>
     /// Handles common raster formats by writing one output image and packing it through
-    /// RunAndStore.
+    /// CompressAndStore.
     /// </summary>
     public class ImageConverter : ConverterBase
     {
@@ -40,7 +40,7 @@ namespace A
 
                 }
 
-                RunAndStore(task, dir);
+                CompressAndStore(task, dir);
             }
 
             Logger.Info(Resources.Texts.ImageDoneLog());

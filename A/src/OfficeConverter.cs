@@ -28,21 +28,21 @@ namespace A
             Logger.Info(Resources.Texts.DocumentStartLog() + task.GetSourcePath());
 
             var dir = EnsureRootDirectory(task);
-            var firstImagePath = dir + Resources.Texts.SourcePdfFile();
+            var pdfPath = dir + Resources.Texts.SourcePdfFile();
             // A leftover PDF from an earlier run is deleted because the copy below does not
             // overwrite.
-            if (System.IO.File.Exists(firstImagePath))
-                System.IO.File.Delete(firstImagePath);
+            if (System.IO.File.Exists(pdfPath))
+                System.IO.File.Delete(pdfPath);
 
             if (task.Extension.IndexOf(Resources.Texts.PdfExtension()) >= 0)
             {
-                System.IO.File.Copy(task.GetSourcePath(), firstImagePath);
+                System.IO.File.Copy(task.GetSourcePath(), pdfPath);
             }
             else
             {
                 // A negative result code means the Office conversion failed; the task is marked -1
                 // and no pages are rendered.
-                var result = Common.Office.Convert(task.GetSourcePath(), firstImagePath, 0);
+                var result = Common.Office.Convert(task.GetSourcePath(), pdfPath, 0);
                 if (result.Code < 0)
                 {
                     Logger.Info(Resources.Texts.OfficeFailedLog() + result.Msg);
@@ -51,11 +51,11 @@ namespace A
                 }
             }
 
-            var firstImage = EnsureOutputDirectory(task);
+            var imagesDir = EnsureOutputDirectory(task);
 
-            if (this.RenderPdfPages(firstImagePath, firstImage))
+            if (this.RenderPdfPages(pdfPath, imagesDir))
             {
-                base.RunAndStore(task, firstImage);
+                base.CompressAndStore(task, imagesDir);
             }
             else
             {

@@ -26,14 +26,14 @@ namespace Question.Services.Configs
             base.LoadValuesFromConfigurationXml(node);
 
             Converters = new List<ConverterConfig>();
-            var converterxxx = new Dictionary<string, A.ConverterBase>();
+            var converters = new Dictionary<string, A.ConverterBase>();
             // PDF is listed with the Office formats, and OfficeConverter copies it straight
             // through instead of converting it.
-            converterxxx.Add("pdf,doc,docx,docm,dot,dotx,dotm,pps,ppt,pptm,ppsx,ppsm,potm,ppam,pptx,xls,xlsx,xltx,xlsm,xltm,xlsb,xlam", new A.OfficeConverter());
-            converterxxx.Add("jpg,jpeg,png,tif,tiff,gif", new A.ImageConverter());
-            converterxxx.Add("bmp", new A.BitmapConverter());
+            converters.Add("pdf,doc,docx,docm,dot,dotx,dotm,pps,ppt,pptm,ppsx,ppsm,potm,ppam,pptx,xls,xlsx,xltx,xlsm,xltm,xlsb,xlam", new A.OfficeConverter());
+            converters.Add("jpg,jpeg,png,tif,tiff,gif", new A.ImageConverter());
+            converters.Add("bmp", new A.BitmapConverter());
 
-            foreach (var converter in converterxxx)
+            foreach (var converter in converters)
             {
                 var config = new ConverterConfig()
                 {

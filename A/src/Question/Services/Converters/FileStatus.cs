@@ -13,7 +13,7 @@ namespace Question.Services.Converters
         public string message { get; set; }
         public DateTime time { get; set; }
 
-        public static FileStatus A(ConversionTask task, int code, string message)
+        public static FileStatus Create(ConversionTask task, int code, string message)
         {
             return new FileStatus { docid = task.FileNameStem, status = code, message = message, time = DateTime.UtcNow };
         }
