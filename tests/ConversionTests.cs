@@ -19,7 +19,7 @@ public class ConversionTests
 {
     static ConversionTests()
     {
-        App.Sync.ServiceRegistrar.Database_start_();
+        App.Sync.ServiceRegistrar.RegisterServices();
     }
 
     private static readonly Random random = new Random();

@@ -41,7 +41,7 @@ public class MessagingTests
 
     private static readonly Lazy<bool> syncService = new Lazy<bool>(() =>
     {
-        ServiceRegistrar.Database_start_();
+        ServiceRegistrar.RegisterServices();
         new SyncService().Run();
         return true;
     });

@@ -6,7 +6,7 @@ namespace App
 	{
 		static void Main(string[] args)
 		{
-			ServiceRegistrar.Database_start_();
+			ServiceRegistrar.RegisterServices();
 			new WorkingSetTrimmer(1000).Start();
 			new SyncService().Run();
 			// Blocks while listening on the queue.

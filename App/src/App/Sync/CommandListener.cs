@@ -15,12 +15,12 @@ namespace App.Sync
 		{
 			EventConfig config = EventConfig.Instance;
 			string addr = config.Addr_Bind;
-			int port = ((string)config[Resources.Strings.GetString10()]).ToInt(5);
+			int workers = config[Resources.Strings.GetString10()].ToInt(5);
 			if ( m_Handle == null)
 			{
 				m_Handle = handle;
 			}
-			Broker.DoEvent(addr, port,m_Handle);
+			Broker.DoEvent(addr, workers,m_Handle);
 		}
 
 		static void handle(String data)

@@ -8,8 +8,7 @@ namespace App.Sync
 {
 	class ServiceRegistrar
 	{
-		private static Action Database_start;
-		internal static void Database_start_()
+		internal static void RegisterServices()
 		{
 			ServiceLocator.Instance.AddComponent(Resources.Strings.GetString9(), typeof(ITypeFinder), typeof(AppDomainTypeFinder));
 		}

@@ -34,7 +34,7 @@ namespace App.Sync
                     Resources.Strings.GetString13(),
 						delegate (string data)
 						{
-							return Run_(_handlerMap, data).ToString();
+							return HandleSyncData(_handlerMap, data).ToString();
 						});
 			}) {}.Start();
 			new Thread(() => {
@@ -44,12 +44,12 @@ namespace App.Sync
                     Resources.Strings.GetString15(),
 					delegate(string data)
 					{
-						Run_(_handlerMap, data);
+						HandleSyncData(_handlerMap, data);
 					});
 			}) {}.Start();
 		}
 
-		private static Boolean Run_(Dictionary<Type,Type> _handlerMap, String data)
+		private static Boolean HandleSyncData(Dictionary<Type,Type> _handlerMap, String data)
 		{		
 			try
 			{
