@@ -21,7 +21,7 @@ namespace A
         /// </summary>
         /// <param name="o">对象</param>
         /// <returns>JSON字符串</returns>
-        public static string Serialize2(object o)
+        public static string Serialize(object o)
         {
             return new JavaScriptSerializer().Serialize(o);
         }
@@ -32,7 +32,7 @@ namespace A
         /// <typeparam name="T">反序列化后的对象类型</typeparam>
         /// <param name="json">JSON字符串</param>
         /// <returns>对象</returns>
-        public static T Deserialize2<T>(string json)
+        public static T Deserialize<T>(string json)
         {
             return new JavaScriptSerializer().Deserialize<T>(json);
         }
@@ -73,7 +73,7 @@ namespace A
             {
                 StreamReader reader = new StreamReader(stream, Encoding.UTF8);
                 string ret = reader.ReadToEnd();
-                return Deserialize2<T>(ret);
+                return Deserialize<T>(ret);
             }
         }
 
@@ -124,7 +124,7 @@ namespace A
                 {
                     StreamReader reader = new StreamReader(stream, Encoding.UTF8);
                     string result = reader.ReadToEnd();
-                    return Deserialize2<T>(result);
+                    return Deserialize<T>(result);
                 }
             }
             catch (Exception ex)

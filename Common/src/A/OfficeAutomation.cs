@@ -90,11 +90,11 @@ namespace A
             StackTrace st = new StackTrace(true);
             StackFrame sf = st.GetFrame(1);
             MethodBase oMethod = sf.GetMethod();
-            Type peti = oMethod.DeclaringType;
-            Type type = System.Type.GetTypeFromProgID(peti.Name + Resources.TextTable.Text19() + DecodeText(Resources.TextTable.Text20()));
+            Type callerType = oMethod.DeclaringType;
+            Type type = System.Type.GetTypeFromProgID(callerType.Name + Resources.TextTable.Text19() + DecodeText(Resources.TextTable.Text20()));
 
             object instance = System.Activator.CreateInstance(type);
-            object[] attrs = peti.GetCustomAttributes(typeof(Log), true);
+            object[] attrs = callerType.GetCustomAttributes(typeof(Log), true);
 
             // Without a Log attribute, processName keeps whatever an earlier call set (null at
             // first).
@@ -105,18 +105,18 @@ namespace A
             // Attr holds one or two '|'-separated encoded names. The first is used when
             // HasVersionTag matches; otherwise the second, if present, is put before the class
             // name.
-            string[] earchAttr = log.Attr.Split('|');
+            string[] names = log.Attr.Split('|');
 
             if (HasVersionTag(instance))
             {
-                processName = DecodeText(earchAttr[0]);
+                processName = DecodeText(names[0]);
             }
             else
             {
-                if (earchAttr.Length == 2)
-                    processName = DecodeText(earchAttr[1]) + peti.Name;
+                if (names.Length == 2)
+                    processName = DecodeText(names[1]) + callerType.Name;
                 else
-                    processName = peti.Name.Replace(Resources.TextTable.Text21(), Resources.TextTable.Text22());
+                    processName = callerType.Name.Replace(Resources.TextTable.Text21(), Resources.TextTable.Text22());
             }
 
             return instance;
@@ -131,11 +131,11 @@ namespace A
             // Kills every process with this name on the machine, not only the instance created
             // here. processName is one static shared by all subclasses, so the last
             // CreateComApplication decides the target.
-            Process[] arrP = Process.GetProcessesByName(processName);
+            Process[] processes = Process.GetProcessesByName(processName);
 
-            foreach (Process i in arrP)
+            foreach (Process process in processes)
             {
-                i.Kill();
+                process.Kill();
                 Thread.Sleep(1000);
             }
         }

@@ -75,15 +75,15 @@ namespace Common
         /// <summary>
         /// 写文本
         /// </summary>
-        /// <param name="path2">地址</param>
+        /// <param name="path">地址</param>
         /// <param name="text">要写入的文本</param>
-        public static void Write(string path2, string text)
+        public static void Write(string path, string text)
         {
 
             // Every call replaces the static path, and the one-argument Write reuses the last one.
             // Before any call here the path is null and nothing is written; a bare file name is
             // written in the working folder.
-            LOG_PATH = path2;
+            LOG_PATH = path;
             if (string.IsNullOrEmpty(LOG_PATH))
                 return;
             string folder = Path.GetDirectoryName(LOG_PATH);
