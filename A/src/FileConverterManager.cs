@@ -213,7 +213,7 @@ namespace A
         {
             using (var p = new System.Diagnostics.Process())
             {
-                p.StartInfo.FileName = Kiss.Utils.ServerUtil.PhysicalPath(Resources.Texts.ConverterTool()); ;
+                p.StartInfo.FileName = Kiss.Utils.ServerUtil.PhysicalPath(Resources.Texts.ConverterTool());
                 p.StartInfo.Arguments = String.Format(Resources.Texts.ConverterToolArguments(), source, out_dir);
                 p.StartInfo.CreateNoWindow = false;                         //是否创建窗口      
                 p.StartInfo.UseShellExecute = false;                        //禁用Shell的使用 
@@ -317,7 +317,7 @@ namespace A
         {
             using (var p = new System.Diagnostics.Process())
             {
-                p.StartInfo.FileName = Kiss.Utils.ServerUtil.PhysicalPath(Resources.Texts.ThumbnailTool()); ;
+                p.StartInfo.FileName = Kiss.Utils.ServerUtil.PhysicalPath(Resources.Texts.ThumbnailTool());
                 p.StartInfo.Arguments = String.Format(Resources.Texts.ThumbnailToolArguments(),
                     source, out_dir,
                     Kiss.Utils.StringUtilExtended.ToInt(Question.Services.Configs.Config.Instance[Resources.Texts.ThumbnailWidthKey()], 240),

@@ -89,7 +89,7 @@ namespace Kiss.Events
                                 channel.BasicConsume(queueName, false, consumer);
                                 while (true)
                                 {
-                                    var ea = (BasicDeliverEventArgs)consumer.Queue.Dequeue();
+                                    var ea = consumer.Queue.Dequeue();
                                     var body = ea.Body;
                                     var msg = Encoding.UTF8.GetString(body);
                                     try
@@ -163,17 +163,16 @@ namespace Kiss.Events
                     props.CorrelationId = correlationId;
                     var messageBytes = Encoding.UTF8.GetBytes(message);
                     channel.BasicPublish("", queueName, props, messageBytes);
-                    BasicDeliverEventArgs obj = null;
+                    BasicDeliverEventArgs ea = null;
                     // A timeout of zero or less blocks until a reply arrives; otherwise null is
                     // returned when it expires.
                     if (timeout > 0)
                     {
-                        if (!consumer.Queue.Dequeue(timeout, out obj))
+                        if (!consumer.Queue.Dequeue(timeout, out ea))
                             return null;
                     }
                     else
-                        obj = consumer.Queue.Dequeue();
-                    var ea = (BasicDeliverEventArgs)obj;
+                        ea = consumer.Queue.Dequeue();
                     // Only the first delivery is checked; a reply with another correlation id
                     // yields null instead of waiting for the matching one.
                     if (ea.BasicProperties.CorrelationId == correlationId)
@@ -223,7 +222,7 @@ namespace Kiss.Events
                                 while (true)
                                 {
                                     string result = null;
-                                    var ea = (BasicDeliverEventArgs)consumer.Queue.Dequeue();
+                                    var ea = consumer.Queue.Dequeue();
                                     var body = ea.Body;
                                     var props = ea.BasicProperties;
                                     var replyProps = channel.CreateBasicProperties();
@@ -334,7 +333,7 @@ namespace Kiss.Events
                         LogManager.GetLogger<Broker>().Debug("Subscribe启动成功。");
                         while (true)
                         {
-                            var ea = (BasicDeliverEventArgs)consumer.Queue.Dequeue();
+                            var ea = consumer.Queue.Dequeue();
                             var body = ea.Body;
                             var result = Encoding.UTF8.GetString(body);
                             try

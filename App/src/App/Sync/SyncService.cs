@@ -36,7 +36,7 @@ namespace App.Sync
 						{
 							return HandleSyncData(_handlerMap, data).ToString();
 						});
-			}) {}.Start();
+			}).Start();
 			new Thread(() => {
 				Broker.DoEvent(
 					config.Addr_Bind,
@@ -46,7 +46,7 @@ namespace App.Sync
 					{
 						HandleSyncData(_handlerMap, data);
 					});
-			}) {}.Start();
+			}).Start();
 		}
 
 		private static Boolean HandleSyncData(Dictionary<Type,Type> _handlerMap, String data)

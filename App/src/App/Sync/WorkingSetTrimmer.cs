@@ -31,16 +31,16 @@ namespace App.Sync {
                     try {
                         process.MinWorkingSet = new IntPtr(1024 * 1024);
                         process.MaxWorkingSet = new IntPtr(1024 * 1024 * 2);
-                    } catch (System.Threading.ThreadAbortException ex) {
+                    } catch (System.Threading.ThreadAbortException) {
                         System.Threading.Thread.ResetAbort();
                         return;
-                    } catch (Exception ex) {
+                    } catch (Exception) {
                     }
                     System.Threading.Thread.Sleep(_timeinterval);
                 }
-            } catch (System.Threading.ThreadAbortException ex) {
+            } catch (System.Threading.ThreadAbortException) {
                 System.Threading.Thread.ResetAbort();
-            } catch (Exception ex) {
+            } catch (Exception) {
             }
         }
 
