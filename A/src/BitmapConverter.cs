@@ -15,14 +15,14 @@ namespace A
 
             Logger.Info(Resources.Texts.ImageStartLog() + task.GetSourcePath());
 
-            using (var f = System.Drawing.Image.FromFile(task.GetSourcePath()))
+            using (var image = System.Drawing.Image.FromFile(task.GetSourcePath()))
             {
                 var dir = EnsureOutputDirectory(task);
                 var descFile = dir + Resources.Texts.FirstPageFile();
 
                 // The JPEG is written into the output folder, so it is the file that CompressAndStore
                 // compresses.
-                ImageUtil.SaveImage(f, descFile, System.Drawing.Imaging.ImageFormat.Jpeg);
+                ImageUtil.SaveImage(image, descFile, System.Drawing.Imaging.ImageFormat.Jpeg);
 
                 this.CompressAndStore(task, dir);
             }

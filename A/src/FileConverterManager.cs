@@ -373,22 +373,22 @@ namespace A
             if (!System.IO.File.Exists(oldPath))
                 return Size.Empty;
 
-            using (System.Drawing.Image obj = System.Drawing.Image.FromFile(oldPath))
+            using (System.Drawing.Image image = System.Drawing.Image.FromFile(oldPath))
             {
-                if (obj.Width < boundWidth || obj.Height < boundHeight)//小于宽高
+                if (image.Width < boundWidth || image.Height < boundHeight)//小于宽高
                 {
-                    obj.Save(newPath, obj.RawFormat);
+                    image.Save(newPath, image.RawFormat);
                 }
                 else if (!hasMaxSize)//无最大限制
                 {
-                    using (Image newImage = Kiss.Utils.Imaging.ImageUtil.GetThumbnailImageWithCutOut(obj, boundWidth, boundHeight))
+                    using (Image newImage = Kiss.Utils.Imaging.ImageUtil.GetThumbnailImageWithCutOut(image, boundWidth, boundHeight))
                     {
                         newImage.Save(newPath, System.Drawing.Imaging.ImageFormat.Jpeg);
                     }
                 }
                 else//宽度或长度大于
                 {
-                    using (Image newImage = Kiss.Utils.Imaging.ImageUtil.GetThumbnailImageEx(obj, boundWidth, boundHeight, true))
+                    using (Image newImage = Kiss.Utils.Imaging.ImageUtil.GetThumbnailImageEx(image, boundWidth, boundHeight, true))
                     {
                         newImage.Save(newPath, System.Drawing.Imaging.ImageFormat.Jpeg);
                     }
@@ -396,7 +396,7 @@ namespace A
 
                 // Returns the source image's size, not the thumbnail's; Size.Empty means the
                 // source file was missing.
-                return obj.Size;
+                return image.Size;
 
             }
         }

@@ -22,7 +22,7 @@ namespace A
 
             Logger.Info(Resources.Texts.ImageStartLog() + task.GetSourcePath());
 
-            using (var f = System.Drawing.Image.FromFile(task.GetSourcePath()))
+            using (var image = System.Drawing.Image.FromFile(task.GetSourcePath()))
             {
                 var dir = EnsureOutputDirectory(task);
                 var descFile = dir + Resources.Texts.FirstPageFile();
@@ -32,7 +32,7 @@ namespace A
                 // re-saved at its own full size.
                 if (!string.Equals(Path.GetExtension(task.GetSourcePath()), Resources.Texts.GifExtension(), StringComparison.InvariantCultureIgnoreCase))
                 {
-                    CreateThumbnail(task.GetSourcePath(), descFile, f.Width, f.Height, false);
+                    CreateThumbnail(task.GetSourcePath(), descFile, image.Width, image.Height, false);
                 }
                 else
                 {
